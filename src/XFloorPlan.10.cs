@@ -120,11 +120,11 @@ private void loadToolBar()
           // beyond that save.
           return;
         }
-        temp[sheets.Length] = new Sheet();
+        temp[sheets.Length] = new Sheet(name.Text);
         temp[sheets.Length].name = name.Text;
         // Runs before sheets is replaced, so the new sheet gets its elements from the current plan
         // state rather than starting empty.
-        preserveElements(temp[sheets.Length]);
+        uploadSheet(temp[sheets.Length]);
         sheets = temp;
         // This second copy is the same length as the first, so it yields an equal array rather
         // than a resize.
@@ -287,9 +287,9 @@ private void loadToolPanel()
   EventHandler zoombox = delegate (object a, EventArgs b)
   { string str = (string)tp_zoombox.SelectedItem;
     // Percent entries are cut at the space, so "200 %" gives 200 and zoom 2.0. "Page" has no
-    // percent sign and is passed unchanged to int.Parse.
-    if (str.IndexOf("%") >= 0) str = str.Substring(0,str.IndexOf(" "));
-    zoom = int.Parse(str)/100.0;
+    // percent sign and takes the zoom at which the whole page fits the plan panel.
+    if (str.IndexOf("%") >= 0) zoom = int.Parse(str.Substring(0,str.IndexOf(" ")))/100.0;
+    else zoom = Math.Min((double)planpanel.ClientSize.Width/pagesize.Width,(double)planpanel.ClientSize.Height/pagesize.Height);
     if (planbox != null)
     { planbox.Size = new Size((int)(pagesize.Width*zoom),(int)(pagesize.Height*zoom));
       planbox.Image = new Bitmap((int)(pagesize.Width*zoom),(int)(pagesize.Height*zoom));

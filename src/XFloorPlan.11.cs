@@ -177,7 +177,7 @@ public partial class XFloorPlan: Form {
                 string pane = pbt_angle.Text.Replace(" ", "");
                 sbp3.Text = pane;
                 // For a window, a middle-pane value containing % is stored as a percentage from 0
-                // to 100. Without % the pane width of a window is left unchanged.
+                // to 100. Without % it is read as a size.
                 if (window.type == Window.WINDOW && pane.IndexOf("%") >= 0) {
                     pane = pane.Replace("%", "");
                     if (!Double.TryParse(pane, out e2) || e2 < 0 || e2 > 100) {
@@ -189,10 +189,9 @@ public partial class XFloorPlan: Form {
                     }
                     window.percent = true;
                     window.panewidth = e2;
-                } else if (window.type == Window.OPENING) {
-                    // For an opening the middle-pane size is read from the length box, not the
-                    // angle box, and must not exceed the item's width.
-                    e2 = parseSize(pbt_length.Text);
+                } else if (window.type == Window.WINDOW) {
+                    // A middle-pane size must not exceed the window's width.
+                    e2 = parseSize(pane);
                     if (e2 < 0 || e2 > f2) {
                         MessageBox.Show("Middle pane size is illegal!", "Error");
                         pbt_angle.Text = window.percent ? window.panewidth + " %" :
@@ -261,9 +260,12 @@ public partial class XFloorPlan: Form {
                 while (glue > 2 * Math.PI) glue -= 2 * Math.PI;
                 while (glue < 0) glue += 2 * Math.PI;
 
-                // The common shape fields are assigned before the subtype checks. If a
-                // stair-specific value is then rejected, the position, size and angle have already
-                // been changed, and recalc is skipped.
+                double stepsize = parseSize(pbt_endx.Text);
+                if (shape.shapetype == Shape.Stair && (stepsize < 4 || stepsize > 30)) {
+                    MessageBox.Show("Step size must be between 4\" and 30\"!", "Error");
+                    pbt_endx.Text = sizeToString(((Stair) shape).stepsize);
+                    return;
+                }
                 shape.x0 = d;
                 shape.y0 = e;
                 shape.length = f;
@@ -272,12 +274,6 @@ public partial class XFloorPlan: Form {
 
                 if (shape.shapetype == Shape.Stair) {
                     Stair stair = (Stair) shape;
-                    double stepsize = parseSize(pbt_endx.Text);
-                    if (stepsize < 4 || stepsize > 30) {
-                        MessageBox.Show("Step size must be between 4\" and 30\"!", "Error");
-                        pbt_endx.Text = sizeToString(stair.stepsize);
-                        return;
-                    }
                     stair.stepsize = stepsize;
                     // The step count is length divided by step size, rounded. For example, length
                     // 120 with 10-inch steps gives 12 steps.
@@ -302,6 +298,7 @@ public partial class XFloorPlan: Form {
                     }
                     stair.angle0 = a0;
                     stair.angle1 = a1;
+                    stair.rails = pb_box.SelectedIndex == 0;
 
                 // StairLanding
                 } else if (shape.shapetype == Shape.StairLanding) {
@@ -534,10 +531,6 @@ public partial class XFloorPlan: Form {
         m1_walllength.CheckOnClick = true;
         m1_walllength.Checked = is_wallength;
 
-        m1_anglesnap.Click += new EventHandler(mi_settings);
-        m1_wallsnap.Click += new EventHandler(mi_settings);
-        m1_walllength.Click += new EventHandler(mi_settings);
-
         m0_new.Image = img_new;
         m0_new.ImageScaling = ToolStripItemImageScaling.None;
         m0_open.Image = img_open;
@@ -582,8 +575,7 @@ public partial class XFloorPlan: Form {
         ms.Items.Add(m2);
         ms.Items.Add(m3);
         ms.Items.Add(m4);
-        // m5 (Options) is filled with items but never added to the strip, so the snap and
-        // wall-length toggles do not appear in the menu.
+        ms.Items.Add(m5);
         ms.Items.Add(m6);
         MainMenuStrip = ms;
         Controls.Add(ms);
@@ -594,12 +586,14 @@ public partial class XFloorPlan: Form {
             // lists are replaced.
             sheets = new Sheet[1];
             sheets[0] = new Sheet("Floor 1");
+            cursheet = sheets[0];
             sheetbox.Items.Clear();
             sheetbox.Items.Add("Floor 1");
             sheetbox.SelectedIndex = 0;
             reset(true);
             walls = new ArrayList();
             shapes = new ArrayList();
+            redrawer(this, null);
         };
         m0_save.Click += (a, b) => {
             SaveFileDialog dlg = new SaveFileDialog();
@@ -652,8 +646,9 @@ public partial class XFloorPlan: Form {
             } else if (wall != null)  {
                 copymode = CopyWall;
                 copywall = wall.clone();
-                // Cutting a wall removes only the wall from the list. Glue references that other
-                // walls hold to it are not cleared here.
+                // The wall's own delete clears the glue links other walls hold to it before it
+                // leaves the list.
+                wall.delete();
                 walls.Remove(wall);
                 wall = null;
                 flag = true;
@@ -670,6 +665,7 @@ public partial class XFloorPlan: Form {
                 reset(true);
                 redrawer(this, null);
             } else if (wall != null) {
+                wall.delete();
                 walls.Remove(wall);
                 wall = null;
                 reset(true);
@@ -681,41 +677,8 @@ public partial class XFloorPlan: Form {
                 redrawer(this, null);
             }
         };
-        EventHandler shapepaste = (a, b) => {
-            // A pasted item is placed a quarter of the visible panel in from the scroll offset,
-            // converted from screen to plan units by dividing by zoom.
-            double x1 = (planbox.AutoScrollOffset.X + planpanel.Width / 4) / zoom;
-            double y1 = (planbox.AutoScrollOffset.Y + planpanel.Height / 4) / zoom;
-            if (copyshape!=null) {
-                Shape sh2 = copyshape.clone();
-                sh2.x0 = x1;
-                sh2.y0 = y1;
-                shapes.Add(sh2);
-                shape = sh2;
-                shape.recalc();
-                loadProperties(sh2);
-                reset(false);
-                redrawer(this, null);
-            }
-        };
-        EventHandler wallpaste = (a, b) => {
-            double x1 = (planbox.AutoScrollOffset.X + planpanel.Width / 4) / zoom;
-            double y1 = (planbox.AutoScrollOffset.Y + planpanel.Height / 4) / zoom;
-            if (copywall!=null) {
-                Wall wa = copywall.clone();
-                wa.x0 = x1;
-                wa.y0 = y1;
-                // Only the start is moved. The end is rebuilt from the copied length and angle, so
-                // the pasted wall keeps the source's size and direction.
-                wa.x1 = wa.x0 + wa.length * Math.Cos(wa.angle);
-                wa.y1 = wa.y0 - wa.length * Math.Sin(wa.angle);
-                wall = wa;
-                walls.Add(wa);
-                wa.recalc();
-                reset(true);
-                redrawer(this, null);
-            }
-        };
+        EventHandler shapepaste = (a, b) => loadShape(copyshape);
+        EventHandler wallpaste = (a, b) => loadWall(copywall);
         EventHandler windowpaste = (a, b) => {
             double x1 = (planbox.AutoScrollOffset.X + planpanel.Width / 4) / zoom;
             double y1 = (planbox.AutoScrollOffset.Y + planpanel.Height / 4) / zoom;
@@ -730,19 +693,53 @@ public partial class XFloorPlan: Form {
                 redrawer(this, null);
             }
         };
-        m1_paste.Click += (a, b) => {
-            // Plain Paste picks its target from the current selection type, not from copymode.
-            // With nothing selected it does nothing.
-            if (shape != null) {
-                shapepaste(this, null);
-            } else if (wall != null) {
-                wallpaste(this, null);
-            } else if (window != null) {
-                windowpaste(this, null);
-            }
-        };
+        OptionsMenu options = new OptionsMenu { m1_anglesnap = m1_anglesnap, m1_wallsnap = m1_wallsnap,
+            m1_walllength = m1_walllength, shapepaste = shapepaste, wallpaste = wallpaste,
+            windowpaste = windowpaste, plan = this };
+        m1_anglesnap.Click += options.AngleSnapChanged;
+        m1_wallsnap.Click += options.WallSnapChanged;
+        m1_walllength.Click += options.WallLengthChanged;
+        m1_paste.Click += options.Paste;
         m1_shape.Click += shapepaste;
         m1_wall.Click += wallpaste;
         m1_window.Click += windowpaste;
+        m1.DropDownOpening += new k { paste_wall = m1_wall, paste_shape = m1_shape, plan = this }.EditMenuOpening;
+    }
+
+    private void loadShape(Shape sh) {
+        // A pasted item is placed a quarter of the visible panel in from the scroll offset,
+        // converted from screen to plan units by dividing by zoom.
+        double x1 = (planbox.AutoScrollOffset.X + planpanel.Width / 4) / zoom;
+        double y1 = (planbox.AutoScrollOffset.Y + planpanel.Height / 4) / zoom;
+        if (sh!=null) {
+            Shape sh2 = sh.clone();
+            sh2.x0 = x1;
+            sh2.y0 = y1;
+            shapes.Add(sh2);
+            shape = sh2;
+            shape.recalc();
+            loadProperties(sh2);
+            reset(false);
+            redrawer(this, null);
+        }
+    }
+
+    private void loadWall(Wall w) {
+        double x1 = (planbox.AutoScrollOffset.X + planpanel.Width / 4) / zoom;
+        double y1 = (planbox.AutoScrollOffset.Y + planpanel.Height / 4) / zoom;
+        if (w!=null) {
+            Wall wa = w.clone();
+            wa.x0 = x1;
+            wa.y0 = y1;
+            // Only the start is moved. The end is rebuilt from the copied length and angle, so
+            // the pasted wall keeps the source's size and direction.
+            wa.x1 = wa.x0 + wa.length * Math.Cos(wa.angle);
+            wa.y1 = wa.y0 - wa.length * Math.Sin(wa.angle);
+            wall = wa;
+            walls.Add(wa);
+            wa.recalc();
+            reset(true);
+            redrawer(this, null);
+        }
     }
 }

@@ -148,9 +148,11 @@ public partial class XFloorPlan : Form {
       // requires at least one sheet in the file.
       sheetbox.SelectedIndex = 0;
 			
-			
+      // Curved walls are read without their centres, so recompute gives each sheet's walls theirs.
+      for (int s=sheets.Length-1;s>0;s--) { downloadSheet(sheets[s]); recompute(); uploadSheet(sheets[s]); }
       downloadSheet(sheets[0]);
       cursheet = sheets[0];
+      recompute();
       redrawer(this,null);
     } catch (Exception e) {
       Console.WriteLine(e.Message + "\n" + e.StackTrace);
@@ -458,9 +460,9 @@ public partial class XFloorPlan : Form {
   }
 
   private void redraw(object sender,EventArgs e) {
-    // The off-screen bitmap is made once, at the picture box image size, and reused for every
-    // redraw.
-    if (plan == null) plan = new Bitmap(planbox.Image.Width,planbox.Image.Height);
+    // The off-screen bitmap is made at the picture box image size, and made again when a zoom
+    // has changed that size.
+    if (plan == null || plan.Size != planbox.Image.Size) plan = new Bitmap(planbox.Image.Width,planbox.Image.Height);
     Graphics g = Graphics.FromImage(plan);
     g.Clear(Color.White);
     g.DrawRectangle(new Pen(Color.Black),new Rectangle(0,0,planbox.Image.Width-1,planbox.Image.Height-1));

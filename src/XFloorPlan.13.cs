@@ -9,10 +9,14 @@ public partial class XFloorPlan : Form
 {
     private sealed partial class k
     {
+        public ToolStripMenuItem paste_wall;
+        public ToolStripMenuItem paste_shape;
+        public XFloorPlan plan;
+
         public void EditMenuOpening(object sender, EventArgs e)
         {
-            if (bw.bt.copywall == null) paste_wall.Enabled = false; else paste_wall.Enabled = true;
-            if (bw.bt.copyshape == null) paste_shape.Enabled = false; else paste_shape.Enabled = true;
+            if (plan.copywall == null) paste_wall.Enabled = false; else paste_wall.Enabled = true;
+            if (plan.copyshape == null) paste_shape.Enabled = false; else paste_shape.Enabled = true;
         }
     }
 
@@ -419,6 +423,9 @@ internal class Wall
         copy.p2index = p2index;
         copy.width = width;
         copy.index = index;
+        copy.radx = radx;
+        copy.rady = rady;
+        copy.rad = rad;
         copy.windows = new ArrayList();
         foreach (Window window in windows) copy.windows.Add(window.clone(copy));
         copy.recalc();

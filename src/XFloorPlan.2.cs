@@ -4,6 +4,8 @@ using System.Windows.Forms;
 
 
 public partial class XFloorPlan : System.Windows.Forms.Form {
+    private Brush b_green, b_gray, b_red, b_blue;
+    private Font font8;
 
     /*******************************************************************
      * This function adds the event handler that will redraw our UI.
@@ -11,18 +13,17 @@ public partial class XFloorPlan : System.Windows.Forms.Form {
     private void redraw() {
 	// Used for house object.
 	Brush b_black = new SolidBrush(Color.Black);
-	Brush b_green = new SolidBrush(Color.LightGreen);
-	Brush b_gray = new SolidBrush(Color.FromArgb(128, 128, 128));
+	b_green = new SolidBrush(Color.LightGreen);
+	b_gray = new SolidBrush(Color.FromArgb(128, 128, 128));
 	Brush b_darkgray = new SolidBrush(Color.FromArgb(80, 80, 80));
-	Brush b_red = new SolidBrush(Color.Red);
-	Brush b_blue = new SolidBrush(Color.Blue);
+	b_red = new SolidBrush(Color.Red);
+	b_blue = new SolidBrush(Color.Blue);
 	Brush b_yellow = new SolidBrush(Color.Yellow);
 	Brush b_white = new SolidBrush(Color.White);
 	Pen p_black = new Pen(Color.Black);	    
-	Font font8 = new Font(new FontFamily("Arial"), 8, FontStyle.Bold);
+	font8 = new Font(new FontFamily("Arial"), 8, FontStyle.Bold);
 
-	redrawer = delegate(object sender, EventArgs e) {
-	};
+	redrawer = redraw;
     }
 
     /*******************************************************************

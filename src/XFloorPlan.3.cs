@@ -109,7 +109,7 @@ public partial class XFloorPlan : Form
   			Rectangle r = new Rectangle ((int)Math.Round ((px - door.Width / 2) * zoom), (int)Math.Round ((py - door.Width / 2) * zoom), (int)Math.Round (door.Width * zoom), (int)Math.Round (door.Width * zoom));
   			
 			double delta_angle = door.angle;
-			if (door.mode == 1 || door.mode == 2)
+			if (door.mode == 1 || door.mode == 3)
 				delta_angle = -delta_angle;
   			double alpha2 = -getAngle (px, py, pts2[1].X, pts2[1].Y) + 2 * Math.PI;
   			

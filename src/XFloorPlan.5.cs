@@ -182,13 +182,13 @@ using System.Windows.Forms;
 						else if (curpoint == 2) {
 							double ex = isect.X + shape.length * Math.Cos(matchAngle);
 							double ey = isect.Y - shape.length * Math.Sin(matchAngle);
-							rectangle.X = ex + shape.width * Math.Cos(matchAngle - Math.PI / 2);
-							rectangle.Y = ey - shape.width * Math.Sin(matchAngle - Math.PI / 2);
+							rectangle.X = ex + shape.width * Math.Cos(matchAngle + (shape.reverse ? -Math.PI / 2 : Math.PI / 2));
+							rectangle.Y = ey - shape.width * Math.Sin(matchAngle + (shape.reverse ? -Math.PI / 2 : Math.PI / 2));
 							rectangle.angle = matchAngle + Math.PI;
 						}
 						else if (curpoint == 3) {
-							rectangle.X = isect.X + shape.width * Math.Cos(matchAngle - Math.PI / 2);
-							rectangle.Y = isect.Y - shape.width * Math.Sin(matchAngle - Math.PI / 2);
+							rectangle.X = isect.X + shape.width * Math.Cos(matchAngle + (shape.reverse ? Math.PI / 2 : -Math.PI / 2));
+							rectangle.Y = isect.Y - shape.width * Math.Sin(matchAngle + (shape.reverse ? Math.PI / 2 : -Math.PI / 2));
 							rectangle.angle = matchAngle;
 						}
 						if (rectangle.angle > 2 * Math.PI) rectangle.angle -= 2 * Math.PI;
@@ -353,7 +353,7 @@ using System.Windows.Forms;
 								wallY = _res[1] - wall2.width / 2 * Math.Sin(wall2.angle + Math.PI / 2);
 								if (curpoint == 4) {
 									if (!shape.reverse) rectangle.angle = wall2.angle;
-									else rectangle.angle = wall2.angle + Math.PI / 2;
+									else rectangle.angle = wall2.angle + Math.PI;
 								}
 								else if (curpoint == 5) rectangle.angle = wall2.angle - Math.PI / 2;
 								else if (curpoint == 6) {
@@ -401,7 +401,7 @@ using System.Windows.Forms;
 								}
 								else if (curpoint == 5) rectangle.angle = wall2.angle - Math.PI / 2;
 								else if (curpoint == 6) {
-									if (shape.reverse) rectangle.angle = wall2.angle + Math.PI;
+									if (!shape.reverse) rectangle.angle = wall2.angle + Math.PI;
 									else rectangle.angle = wall2.angle;
 								}
 								else if (curpoint == 7) rectangle.angle = wall2.angle + Math.PI / 2;

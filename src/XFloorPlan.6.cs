@@ -680,8 +680,8 @@ public partial class XFloorPlan : Form {
         }
     }
     /// <summary>
-    /// The menu is built once and reused. The Opened handler re-checks the static buffers each
-    /// time, so paste items reflect the current clipboard.
+    /// The menu is built once and reused. The Opened handler re-checks the copied wall and shape
+    /// each time, so paste items reflect the current clipboard.
     /// </summary>
     private void rightClick(int x2,int y2){
         if(popupstrip == null){
@@ -715,22 +715,22 @@ public partial class XFloorPlan : Form {
                 add.DropDownItems.Add(items[I]);
             }
             popupstrip.Opened += delegate{
-                if(XFloorPlan.shapebuffer == null)
+                if(copyshape == null)
                     paste_shape.Enabled = false;
                 else
                     paste_shape.Enabled = true;
 
-                if(XFloorPlan.buffer == null)
+                if(copywall == null)
                     paste_wall.Enabled = false;
                 else
                     paste_wall.Enabled = true;
             };
             paste_wall.Click += delegate{
-                loadWall(buffer);
+                loadWall(copywall);
             };
             paste_shape.Click += delegate{
-                if(shapebuffer != null)
-                    loadShape(shapebuffer);
+                if(copyshape != null)
+                    loadShape(copyshape);
             };
         }
         popupstrip.Show(planbox,x2,y2);

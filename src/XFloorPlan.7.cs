@@ -59,13 +59,15 @@ public partial class XFloorPlan : Form
 		flip.Click += delegate(object a, EventArgs b)
 		{
 			// Flipping turns the shape about by half a turn. The anchor moves to the opposite
-			// corner, bounds[2], so the rotated shape covers the same footprint.
-			shape.x0 = shape.bounds[2].X;
-			shape.y0 = shape.bounds[2].Y;
+			// corner, points[2], so the rotated shape covers the same footprint.
+			shape.x0 = shape.points[2].X;
+			shape.y0 = shape.points[2].Y;
 			shape.angle += Math.PI;
 			// This keeps the angle at or below 2π. For example, 1.5π + π = 2.5π wraps to 0.5π. An
 			// angle of exactly π becomes 2π and is left as is.
 			if(shape.angle > 2*Math.PI) shape.angle -= 2*Math.PI;
+			shape.recalc();
+			redrawer.Invoke(this, null);
 		};
 		
 		properties.Click += delegate(object a, EventArgs b)
@@ -325,7 +327,7 @@ public partial class XFloorPlan : Form
 	
 	private void showPropertiesFrame(Shape s)
 	{
-
+		loadProperties(s);
 	}
 	
 	private void showAddWindowsFrame()
@@ -417,6 +419,10 @@ public partial class XFloorPlan : Form
 			btn_cancel.Text = "Cancel";
 			addwindowsframe.Controls.Add(btn_cancel);
 			
+			WindowRowDialog rowdialog = new WindowRowDialog { dialog = addwindowsframe, typebox = typebox,
+				widthbox = widthbox, orbox = orbox, stepbox = stepbox, numbox = numbox,
+				cb_midpoint = cb_midpoint, l1 = l1, initbox = initbox, plan = this };
+			typebox.SelectedIndexChanged += rowdialog.TypeChanged;
 			typebox.SelectedIndexChanged += delegate(object a, EventArgs b)
 			{
 				if(wall != null || wall2 != null)
@@ -429,6 +435,7 @@ public partial class XFloorPlan : Form
 				}
 			};
 			
+			orbox.SelectedIndexChanged += rowdialog.OriginChanged;
 			orbox.SelectedIndexChanged += delegate(object a, EventArgs b)
 			{
 				if(wall != null || wall2 != null)
@@ -437,46 +444,9 @@ public partial class XFloorPlan : Form
 				}
 			};
 			
-			btn_cancel.Click += delegate(object a, EventArgs b)
-			{
-				hideAddWindowsFrame();
-			};
+			btn_cancel.Click += rowdialog.CancelClicked;
 			
-			btn_apply.Click += delegate(object a, EventArgs b)
-			{
-				double width;
-				// If the width text cannot be parsed it falls back to 2. An unparsable step falls
-				// back to 0.
-				try { width = Window.parseSize(widthbox.Text); }
-				catch(Exception) { width = 2; }
-			
-				double step;
-				try { step = Window.parseSize(stepbox.Text); }
-				catch(Exception) { step = 0; }
-			
-				// A parsed width of zero adds nothing.
-				if(width != 0)
-				{
-					if(wall != null)
-					{
-						bool fill = (numbox.SelectedIndex == 0);
-						int n = numbox.SelectedIndex;
-						
-						// The initial-step text is parsed without a fallback, so a parse failure
-						// here escapes the handler.
-						wall.windows.Add(new Window(typebox.SelectedIndex, width, step, orbox.SelectedIndex, cb_midpoint.Checked, n,
-							fill, Window.parseSize(initbox.Text)));
-					}
-					else if(wall2 != null)
-					{
-						bool fill = (numbox.SelectedIndex == 0);
-						int n = numbox.SelectedIndex;
-						wall2.windows.Add(new Window(typebox.SelectedIndex, width, step, orbox.SelectedIndex, cb_midpoint.Checked, n,
-							fill, Window.parseSize(initbox.Text)));
-					}
-					redrawer.Invoke(this, null);
-				}
-			};
+			btn_apply.Click += rowdialog.PlaceClicked;
 		}
 		// The dialog is modal, so this call blocks until the dialog closes.
 		addwindowsframe.ShowDialog();

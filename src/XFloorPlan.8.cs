@@ -149,12 +149,12 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 				if (element.Equals("select")) {
 					selectShape(x2,y2,1);
 					if (shape!=null) {
-						// A selected shape clears other selection state and ends the click, so
-						// shapes take priority over drawing.
+						// A selected shape clears other selection state and ends a left click, so
+						// shapes take priority over drawing; a right click goes on to the menus.
 						reset(false);
 						loadProperties(shape);
 						redrawer(this,null);
-						return;
+						if (e.Button!=MouseButtons.Right) return;
 					}
 				}
 				if (e.Button==MouseButtons.Right) {
@@ -315,7 +315,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 							wall.x1=wall2.x0;wall.y1=wall2.y0;
 							pointd.X=wall2.x0;pointd.Y=wall2.y0;
 							wall.gluewall1=wall2;wall.gluemode1=1;
-							wall2.gluewall0=wall;wall2.gluemode0=1;
+							wall2.gluewall0=wall;wall2.gluemode0=2;
 						}
 					} else if (gluemode==2) { // glue to end of wall
 						if (pointidx==0) {
@@ -506,6 +506,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 						wall=w;
 						sbp1.Text="Select the first point of the wall";
 						points.Clear(); // delete start and end points
+						curgluemode=0;gluewall=null; // the kept start glue is used
 					};
 					recompute();
 					redrawer(this,null);

@@ -224,6 +224,9 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 			pbl_width.Text = "Width:";
 			pbt_width.Visible = true;
 
+			pbl_endx.Visible = false;
+			pbl_endy.Visible = false;
+
 			pbt_startx.Visible = true;
 			pbt_starty.Visible = true;
 			pbt_endx.Visible = false;
@@ -786,28 +789,28 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 			wall.gluewall0 = wall2;
 			wall.gluemode0 = 1;
 			wall2.gluewall0 = wall;
-			wall.gluemode0 = 1;
+			wall2.gluemode0 = 1;
 		}
 		else if (glue == 2)
 		{
 			wall.gluewall0 = wall2;
 			wall.gluemode0 = 2;
 			wall2.gluewall1 = wall;
-			wall.gluemode1 = 1;
+			wall2.gluemode1 = 1;
 		}
 		else if (glue == 3)
 		{ 
 			wall.gluewall1 = wall2; 
 			wall.gluemode1 = 1;
 			wall2.gluewall0 = wall;
-			wall.gluemode0 = 2; 
+			wall2.gluemode0 = 2; 
 		}
 		else if (glue == 4)
 		{
 			wall.gluewall1 = wall2;
 			wall.gluemode1 = 2;
 			wall2.gluewall1 = wall;
-			wall.gluemode1 = 2;
+			wall2.gluemode1 = 2;
 		}
 	}
 	
@@ -818,24 +821,24 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 	void loadImages()
 	{
 
-		img_select = Image.FromFile(root + "Components\\Icons\\select.png");
-		img_copy = Image.FromFile(root + "Components\\Icons\\copy.png");
-		img_selection = Image.FromFile(root + "Components\\Icons\\selection.png");
-		img_cut = Image.FromFile(root + "Components\\Icons\\cut.png");
-		img_delete = Image.FromFile(root + "Components\\Icons\\delete.png");
-		img_exit = Image.FromFile(root + "Components\\Icons\\exit.png");
-		img_new = Image.FromFile(root + "Components\\Icons\\new.png");
-		img_open = Image.FromFile(root + "Components\\Icons\\open.png");
-		img_paste = Image.FromFile(root + "Components\\Icons\\paste.png");
-		img_print = Image.FromFile(root + "Components\\Icons\\print.png");
-		img_redo = Image.FromFile(root + "Components\\Icons\\redo.png");
-		img_save = Image.FromFile(root + "Components\\Icons\\save.png");
-		img_saveas = Image.FromFile(root + "Components\\Icons\\saveas.png");
-		img_undo = Image.FromFile(root + "Components\\Icons\\undo.png");
-		img_help = Image.FromFile(root + "Components\\Icons\\help.png");
-		img_info = Image.FromFile(root + "Components\\Icons\\info.png");
-		img_left = Image.FromFile(root + "Components\\Icons\\left.png");
-		img_right = Image.FromFile(root + "Components\\Icons\\right.png");
+		img_select = Image.FromFile(root + "Components/Icons/select.png");
+		img_copy = Image.FromFile(root + "Components/Icons/copy.png");
+		img_selection = Image.FromFile(root + "Components/Icons/selection.png");
+		img_cut = Image.FromFile(root + "Components/Icons/cut.png");
+		img_delete = Image.FromFile(root + "Components/Icons/delete.png");
+		img_exit = Image.FromFile(root + "Components/Icons/exit.png");
+		img_new = Image.FromFile(root + "Components/Icons/new.png");
+		img_open = Image.FromFile(root + "Components/Icons/open.png");
+		img_paste = Image.FromFile(root + "Components/Icons/paste.png");
+		img_print = Image.FromFile(root + "Components/Icons/print.png");
+		img_redo = Image.FromFile(root + "Components/Icons/redo.png");
+		img_save = Image.FromFile(root + "Components/Icons/save.png");
+		img_saveas = Image.FromFile(root + "Components/Icons/saveas.png");
+		img_undo = Image.FromFile(root + "Components/Icons/undo.png");
+		img_help = Image.FromFile(root + "Components/Icons/help.png");
+		img_info = Image.FromFile(root + "Components/Icons/info.png");
+		img_left = Image.FromFile(root + "Components/Icons/left.png");
+		img_right = Image.FromFile(root + "Components/Icons/right.png");
 	}
 	/// <summary>
 	/// The property bar is laid out first because the toolbar and plan panel positions depend on

@@ -214,7 +214,7 @@ public partial class XFloorPlan : Form
 
         // A new document starts with exactly one sheet, and it becomes the current sheet.
         sheets = new Sheet[1];
-        sheets[0] = new Sheet("Floor1");
+        sheets[0] = new Sheet("Floor 1");
         sheets[0].index = 0;
         
         cursheet = sheets[0];
@@ -608,14 +608,14 @@ public partial class XFloorPlan : Form
     /// </summary>
     private void glueShape(Shape s1, Shape s2, int cpoint, int gmode)
     {
-        double angle1 = s1.angle + Math.PI / 2;
-        double angle2 = s1.angle - Math.PI / 2;
-        // angle1 and angle2 are the two perpendiculars to s1. When s2 is reversed they swap, so
-        // "upper" and "lower" keep their meaning.
+        double angle1 = Math.PI / 2;
+        double angle2 = -Math.PI / 2;
+        // angle1 and angle2 turn s1's new angle into its two perpendiculars. When s2 is reversed
+        // they swap, so "upper" and "lower" keep their meaning.
         if (s2.reverse == true)
         {
-            angle2 = s1.angle + Math.PI / 2;
-            angle1 = s1.angle - Math.PI / 2;
+            angle2 = Math.PI / 2;
+            angle1 = -Math.PI / 2;
         }
 
         if (cpoint == 4) // start point
@@ -647,11 +647,11 @@ public partial class XFloorPlan : Form
             if (cpoint == 5) // end point
             {
                 if (gmode == 1)
-                    s1.angle = s2.angle - Math.PI / 2;
+                    s1.angle = s2.angle + Math.PI / 2;
                 else if (gmode == 2)
                     s1.angle = s2.angle - Math.PI;
                 else if (gmode == 3)
-                    s1.angle = s2.angle + Math.PI / 2;
+                    s1.angle = s2.angle - Math.PI / 2;
                 else if (gmode == 4)
                     s1.angle = s2.angle;
 
@@ -662,8 +662,8 @@ public partial class XFloorPlan : Form
 
                 // Moves half a width along the perpendicular first, then a full length back, to
                 // reach the origin.
-                double x = pointd.X - ((s1.width / 2) * Math.Cos(angle1));
-                double y = pointd.Y + ((s1.width / 2) * Math.Sin(angle1));
+                double x = pointd.X - ((s1.width / 2) * Math.Cos(s1.angle + angle1));
+                double y = pointd.Y + ((s1.width / 2) * Math.Sin(s1.angle + angle1));
 
                 s1.x0 = x - (s1.length * Math.Cos(s1.angle));
                 s1.y0 = y + (s1.length * Math.Sin(s1.angle));
@@ -687,8 +687,8 @@ public partial class XFloorPlan : Form
                 double x = pointd.X - (s1.length / 2 * Math.Cos(s1.angle));
                 double y = pointd.Y + (s1.length / 2 * Math.Sin(s1.angle));
 
-                s1.x0 = x + (s1.width * Math.Cos(angle2));
-                s1.y0 = y - (s1.width * Math.Sin(angle2));
+                s1.x0 = x + (s1.width * Math.Cos(s1.angle + angle2));
+                s1.y0 = y - (s1.width * Math.Sin(s1.angle + angle2));
             }
             else if (cpoint == 7) // lower side
             {
@@ -705,8 +705,8 @@ public partial class XFloorPlan : Form
                     s1.angle -= Math.PI * 2;
                 else if (s1.angle < 0)
                     s1.angle += Math.PI * 2;
-                s1.x0 = pointd.X + (s1.width / 2 * Math.Cos(angle2));
-                s1.y0 = pointd.Y - (s1.width / 2 * Math.Sin(angle2));
+                s1.x0 = pointd.X + (s1.width / 2 * Math.Cos(s1.angle + angle2));
+                s1.y0 = pointd.Y - (s1.width / 2 * Math.Sin(s1.angle + angle2));
             }
         }
 
@@ -848,6 +848,7 @@ public partial class XFloorPlan : Form
                 wall2 = null;
                 pointd = null;
                 points.Clear();
+                redrawer(this, null);
                 return;
             }
 
