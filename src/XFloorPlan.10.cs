@@ -104,6 +104,10 @@ private void loadToolBar()
     { if (name.Text.Equals(""))
       { MessageBox.Show("Can't be empty!");
       }
+      else if (sheetbox.Items.Contains(name.Text) || !validString(name.Text))
+      { // The sheet name dialog's own Add refuses such a name, with its message, and adds nothing.
+        new SheetNameDialog { tb_sheet = name, plan = this }.AddSheet(sender, e);
+      }
       else
       { uploadSheet(cursheet);
         // Sheets are kept in a fixed-size array, so inserting means copying into a new array one
@@ -181,14 +185,10 @@ private void loadToolBar()
       { MessageBox.Show("Can't be empty!","Error");
       }
       else
-      { sheets[Array.IndexOf(sheets,cursheet)].name = name.Text;
-        cursheet.name = name.Text;
-        // The combo box is rebuilt from sheets so its order and names stay in step with the array
-        // indexes used elsewhere.
-        sheetbox.Items.Clear();
-        for (int i=0; i<sheets.Length; i++) sheetbox.Items.Add(sheets[i].name);
-        sheetbox.SelectedItem = name.Text;
-        window.Close();
+      { // The sheet name dialog's Rename refuses a name it can't take, with its message, and
+        // renames the selected sheet and its combo box item otherwise.
+        new SheetNameDialog { tb_sheet = name, plan = this }.RenameSheet(sender, e);
+        if (cursheet.name.Equals(name.Text)) window.Close();
       }
     };
     window.Show();

@@ -132,6 +132,7 @@ public partial class XFloorPlan: Form {
                 wall.x1 = d + f * Math.Cos(glue);
                 wall.y1 = e - f * Math.Sin(glue);
                 wall.recalc();
+                wall.pullGlued();
                 loadProperties(wall);
                 // recompute runs after the edit so that walls glued to this one follow its new end
                 // points.
@@ -161,17 +162,17 @@ public partial class XFloorPlan: Form {
                 // the full width, centre ± width/2, stays inside the wall's length.
                 if (d2 < 0 || d2 > window.wall.length - window.Width / 2) {
                     MessageBox.Show("Illegal " + kind + " position!", "Error");
-                    pbt_startx.Text = window.X + "";
+                    pbt_startx.Text = sizeToString(window.X);
                     return;
                 }
                 if (f2 < 0) {
                     MessageBox.Show("Illegal " + kind + " size!", "Error");
-                    pbt_width.Text = window.Width + "";
+                    pbt_width.Text = sizeToString(window.Width);
                     return;
                 }
                 if (d2 - f2 / 2 < 0 || d2 + f2 / 2 > window.wall.length) {
                     MessageBox.Show(kindTitle + " dimensions exceed wall length!", "Error");
-                    pbt_width.Text = window.Width + "";
+                    pbt_width.Text = sizeToString(window.Width);
                     return;
                 }
                 string pane = pbt_angle.Text.Replace(" ", "");
@@ -250,9 +251,8 @@ public partial class XFloorPlan: Form {
                 }
                 if (!Double.TryParse(pbt_angle.Text, out glue)) {
                     MessageBox.Show("Invalid angle!", "Error");
-                    // This shows the angle in degrees, cut to a whole number by the integer
-                    // division by 100.
-                    pbt_angle.Text = ((int) (100 * shape.angle * 180 / Math.PI) / 100) + "";
+                    // This shows the angle in degrees, cut to two decimals.
+                    pbt_angle.Text = ((int) (100 * shape.angle * 180 / Math.PI) / 100.0) + "";
                     return;
                 }
                 // Unlike walls, shapes are normalised after the conversion to radians, into 0..2π.
@@ -265,6 +265,22 @@ public partial class XFloorPlan: Form {
                     MessageBox.Show("Step size must be between 4\" and 30\"!", "Error");
                     pbt_endx.Text = sizeToString(((Stair) shape).stepsize);
                     return;
+                }
+                double a0 = parseAngle(pbt_endx.Text);
+                double a1 = parseAngle(pbt_endy.Text);
+                if (shape.shapetype == Shape.CurvedStair) {
+                    CurvedStair stair = (CurvedStair) shape;
+                    // parseAngle's result is treated as invalid whenever it is negative.
+                    if (a0 < 0) {
+                        MessageBox.Show("Invalid starting angle specified!", "Error");
+                        pbt_endx.Text = ((int) (100 * stair.angle0 * 180 / Math.PI) / 100.0) + "";
+                        return;
+                    }
+                    if (a1 < 0) {
+                        MessageBox.Show("Invalid ending angle specified!", "Error");
+                        pbt_endy.Text = ((int) (100 * stair.angle1 * 180 / Math.PI) / 100.0) + "";
+                        return;
+                    }
                 }
                 shape.x0 = d;
                 shape.y0 = e;
@@ -283,19 +299,6 @@ public partial class XFloorPlan: Form {
                 // Curved stair
                 } else if (shape.shapetype == Shape.CurvedStair) {
                     CurvedStair stair = (CurvedStair) shape;
-                    double a0 = parseAngle(pbt_endx.Text);
-                    double a1 = parseAngle(pbt_endy.Text);
-                    // parseAngle's result is treated as invalid whenever it is negative.
-                    if (a0 < 0) {
-                        MessageBox.Show("Invalid starting angle specified!", "Error");
-                        pbt_endx.Text = ((int) (100 * stair.angle0 * 180 / Math.PI) / 100) + "";
-                        return;
-                    }
-                    if (a1 < 0) {
-                        MessageBox.Show("Invalid ending angle specified!", "Error");
-                        pbt_endy.Text = ((int) (100 * stair.angle1 * 180 / Math.PI) / 100) + "";
-                        return;
-                    }
                     stair.angle0 = a0;
                     stair.angle1 = a1;
                     stair.rails = pb_box.SelectedIndex == 0;
@@ -317,7 +320,8 @@ public partial class XFloorPlan: Form {
     private void recompute() {
         // Walls are updated in list order, and each reads its neighbours' current coordinates. A
         // wall glued to one later in the list therefore sees that wall's position before the later
-        // wall has been recomputed in this pass.
+        // wall has been recomputed in this pass, so an edited end is first put on the glued walls
+        // (planKeyPress, Wall.pullGlued).
         foreach(Wall wall in walls) {
             // Glue modes for each end: 1 snaps to the glued wall's start point, 2 to its end
             // point, and 3 slides this end along its own line to where it meets the other wall.

@@ -46,6 +46,7 @@ public partial class XFloorPlan : Form {
               curvedstair.stepwidth = double.Parse(c_node.Attributes["stepwidth"].Value);
               curvedstair.stepsize = double.Parse(c_node.Attributes["stepsize"].Value);
               curvedstair.steps = int.Parse(c_node.Attributes["steps"].Value);
+              curvedstair.rails = c_node.Attributes["rails"].Value.Equals("true");
             } else if (shapetype == Shape.Stair) {
               shape1 = new Stair(x0,y0);
               Stair stair = (Stair)shape1;
@@ -54,6 +55,7 @@ public partial class XFloorPlan : Form {
               stair.folding = c_node.Attributes["folding"].Value.Equals("true");
               stair.stepsize = double.Parse(c_node.Attributes["stepsize"].Value);
               stair.steps = int.Parse(c_node.Attributes["steps"].Value);
+              stair.rails = c_node.Attributes["rails"].Value.Equals("true");
             } else if (shapetype == Shape.StairLanding) {
               shape1 = new StairLanding(x0,y0);
               StairLanding stairlanding = (StairLanding)shape1;
@@ -362,6 +364,7 @@ public partial class XFloorPlan : Form {
                             "\" angle1=\"" + curvedstair.angle1 + 
                             "\" stepwidth=\"" + curvedstair.stepwidth +
                             "\" stepsize=\"" + curvedstair.stepsize +
+                            "\" rails=\"" + (curvedstair.rails?"true":"false") +
                             "\" steps=\"" + curvedstair.steps + "\"" );
         } else if (shape.shapetype == Shape.Stair) {
           Stair stair = (Stair)shape;
@@ -369,6 +372,7 @@ public partial class XFloorPlan : Form {
                             "\" angle1=\"" + stair.angle1 + 
                             "\" folding=\"" + (stair.folding?"true":"false") + 
                             "\" stepsize=\"" + stair.stepsize +
+                            "\" rails=\"" + (stair.rails?"true":"false") +
                             "\" steps=\"" + stair.steps + "\"");
         } else if (shape.shapetype == Shape.StairLanding) {
           StairLanding stairlanding = (StairLanding)shape;
@@ -433,6 +437,8 @@ public partial class XFloorPlan : Form {
       int feetindex = str.IndexOf("'");
       int inchesindex = str.IndexOf("\"");
       int fracindex  = str.IndexOf("/");
+      // A text with no foot mark, inch mark or fraction, such as "" or "150", is not a size.
+      if (feetindex < 0 && inchesindex < 0 && fracindex < 0) return -1;
       double feet = 0;
       double inches = 0;
       // Feet are the number in front of the foot mark; with no foot mark feetindex stays -1 and
@@ -481,8 +487,8 @@ public partial class XFloorPlan : Form {
 
       foreach (Window wind in wall1.windows) {
         // A window is drawn only when its far edge, its center plus half its width, lies before
-        // the wall end.
-        if (wind.X + wind.Width / 2 < wall1.length) {
+        // or at the wall end.
+        if (wind.X + wind.Width / 2 <= wall1.length) {
           wind.recalc();
           drawWindow(wind,g);
         }

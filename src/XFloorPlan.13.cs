@@ -74,7 +74,8 @@ public partial class XFloorPlan : Form
             double initial = plan.parseSize(initbox.Text);
             // numbox index 0 means no limit, because the count checks only apply when count > 0.
             double count = numbox.SelectedIndex;
-            double width = plan.parseSize(string.Concat(widthbox.SelectedItem));
+            // The box's text holds a picked width as well as a typed one.
+            double width = plan.parseSize(widthbox.Text);
             int type = -1;
             int doortype = -1;
             int panes = 1;
@@ -91,6 +92,8 @@ public partial class XFloorPlan : Form
                 initbox.Text = "4'";
                 return;
             }
+            // A width that does not parse adds nothing.
+            if (width <= 0.0) return;
 
             string selected = string.Concat(typebox.SelectedItem);
             if (selected.IndexOf("Window") >= 0)
@@ -145,7 +148,7 @@ public partial class XFloorPlan : Form
                 for (double pos = wall.length - initial; pos > 0.0; pos -= step)
                 {
                     placed++;
-                    if (pos < width || count > 0.0 && placed > count) break;
+                    if (pos < width / 2.0 || count > 0.0 && placed > count) break;
                     Window window = new Window(wall, pos);
                     window.Width = width;
                     window.type = type;
@@ -159,10 +162,11 @@ public partial class XFloorPlan : Form
             {
                 // With the mid-point box checked, the first window sits at the centre and pos
                 // equals mirror, so it is not doubled. Later windows come in pairs either side.
-                // Example: length 20 and step 4 give 10, then 14 and 6, then 18 and 2.
+                // Example: length 20 and step 4 give 10, then 14 and 6, then 18 and 2. Unchecked,
+                // the pairs start half a step either side of the centre: 12 and 8, then 16 and 4.
                 double start = wall.length / 2.0;
                 if (!cb_midpoint.Checked) start = wall.length / 2.0 + step / 2.0;
-                double mirror = start;
+                double mirror = wall.length - start;
                 for (double pos = start; pos < wall.length; pos += step)
                 {
                     if (pos + width / 2.0 > wall.length) break;
@@ -178,6 +182,7 @@ public partial class XFloorPlan : Form
                     if (pos != mirror)
                     {
                         placed++;
+                        if (count > 0.0 && placed > count) break;
                         Window mirrored = new Window(wall, mirror);
                         mirrored.Width = width;
                         mirrored.type = type;
@@ -466,9 +471,9 @@ internal class Wall
     public void recalc()
     {
         // Screen y grows downward, so the slope is negated to get a counter-clockwise angle. For a
-        // vertical wall the division gives an infinity, and Atan of that is ±π/2. Example: (0,0)
-        // to (10,-10) gives π/4.
-        angle = -Math.Atan((y1 - y0) / (x1 - x0));
+        // vertical wall the division gives an infinity, and Atan of that is ±π/2; coincident ends
+        // give 0, as in getAngle. Example: (0,0) to (10,-10) gives π/4.
+        angle = x0 == x1 && y0 == y1 ? 0.0 : -Math.Atan((y1 - y0) / (x1 - x0));
         // Atan only covers -π/2..π/2, so walls running leftward need a half-turn added. Example:
         // (0,0) to (-10,0) gives π.
         if (x0 > x1) angle += Math.PI;
@@ -673,6 +678,18 @@ internal class Wall
             }
             gluewall1 = null;
         }
+    }
+
+    /// <summary>
+    /// Puts the ends of the walls glued to this wall's ends (modes 1 and 2) on those ends, so an
+    /// edited end stays when recompute runs, whatever the order of the walls list.
+    /// </summary>
+    public void pullGlued()
+    {
+        if (gluewall0 != null && gluemode0 == 1) { gluewall0.x0 = x0; gluewall0.y0 = y0; }
+        else if (gluewall0 != null && gluemode0 == 2) { gluewall0.x1 = x0; gluewall0.y1 = y0; }
+        if (gluewall1 != null && gluemode1 == 1) { gluewall1.x0 = x1; gluewall1.y0 = y1; }
+        else if (gluewall1 != null && gluemode1 == 2) { gluewall1.x1 = x1; gluewall1.y1 = y1; }
     }
 
     /// <summary>

@@ -276,6 +276,9 @@ public partial class XFloorPlan : System.Windows.Forms.Form {
 	// A blank, invalid or non-positive width gives a 24-unit opening.
 	if (width > 0) w.Width = width;
 	else w.Width = 24;
+	// The item is kept inside its wall, half its width from each end, as Apply and the arrow
+	// keys keep it.
+	w.X = Math.Max(w.Width / 2, Math.Min(w.X, wall2.length - w.Width / 2));
 
 
 	wall2.windows.Add(w);

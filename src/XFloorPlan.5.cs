@@ -133,19 +133,18 @@ using System.Windows.Forms;
 					// rad.
 					double angle = getAngle(isect.X, isect.Y, x1, y1);
 					double matchAngle = -1;
-					// The loop tries 0, 90, 180 and 270 degrees; only values over 2 PI are
-					// wrapped, so a negative base angle is never brought into range and can fail
-					// to match.
+					// The loop tries 0, 90, 180 and 270 degrees; the difference is wrapped, so
+					// directions either side of the 0/2 PI seam match.
 					for (d = 0; d < 2 * Math.PI; d += Math.PI / 2) {
 						double _rectAngle1 = isect.angle1 + d;
 						double _rectAngle2 = isect.angle2 + d;
 						if (_rectAngle1 > 2 * Math.PI) _rectAngle1 -= 2 * Math.PI;
-						if (Math.Abs(_rectAngle1 - angle) < 0.3) {
+						if (Math.Abs(Math.IEEERemainder(_rectAngle1 - angle, 2 * Math.PI)) < 0.3) {
 							matchAngle = _rectAngle1;
 							break;
 						}
 						if (_rectAngle2 > 2 * Math.PI) _rectAngle2 -= 2 * Math.PI;
-						if (Math.Abs(_rectAngle2 - angle) < 0.3) {
+						if (Math.Abs(Math.IEEERemainder(_rectAngle2 - angle, 2 * Math.PI)) < 0.3) {
 							matchAngle = _rectAngle2;
 							break;
 						}
@@ -478,8 +477,8 @@ using System.Windows.Forms;
 				if (curpoint == 7) {		// right mid
 					// The dragged side is the line through the cursor parallel to it; each of its
 					// new corners is where that line meets the ray that carries the old side
-					// outward. getIntersect can return null and these points are used without a
-					// check.
+					// outward. getIntersect returns null for a crossing at a negative coordinate;
+					// then the drag is left as it was.
 					PointD p5 = new PointD( x1 + 1000 * Math.Cos(antiAngle), y1 - 1000 * Math.Sin(antiAngle));
 					PointD p6 = new PointD( shape.points[3].X + 1000 * Math.Cos(shape.angle + Math.PI),	// 6 from 3
 						shape.points[3].Y - 1000 * Math.Sin(shape.angle + Math.PI));
@@ -487,6 +486,7 @@ using System.Windows.Forms;
 					p6 = new PointD( shape.points[0].X + 1000 * Math.Cos(shape.angle + Math.PI),
 						shape.points[0].Y - 1000 * Math.Sin(shape.angle + Math.PI));
 					p1 = getIntersect( shape.points[0], p6, new PointD( x1, y1), p5);
+					if (p1 == null || p4 == null) return;
 					p2 = shape.points[1];
 					p3 = shape.points[2];
 					// Rigid shapes keep their size, so the opposite side moves along with the
@@ -504,6 +504,7 @@ using System.Windows.Forms;
 					p6 = new PointD(shape.points[2].X + 1000 * Math.Cos(normAngle),
 						shape.points[2].Y - 1000 * Math.Sin(normAngle));
 					p3 = getIntersect(shape.points[2], p6, new PointD(x1, y1), p5);
+					if (p3 == null || p4 == null) return;
 					p2 = shape.points[1];
 					p1 = shape.points[0];
 					if (shape.rigid) {
@@ -519,6 +520,7 @@ using System.Windows.Forms;
 					p6 = new PointD(shape.points[2].X + 1000 * Math.Cos(shape.angle),
 						shape.points[2].Y - 1000 * Math.Sin(shape.angle));
 					p3 = getIntersect(shape.points[2], p6, new PointD(x1, y1), p5);
+					if (p2 == null || p3 == null) return;
 					p4 = shape.points[3];
 					p1 = shape.points[0];
 					if (shape.rigid) {
@@ -534,6 +536,7 @@ using System.Windows.Forms;
 					p6 = new PointD(shape.points[1].X + 1000 * Math.Cos(normAngle),
 						shape.points[1].Y - 1000 * Math.Sin(normAngle));
 					p2 = getIntersect(shape.points[1], p6, new PointD(x1, y1), p5);
+					if (p1 == null || p2 == null) return;
 					p3 = shape.points[2];
 					p4 = shape.points[3];
 					if (shape.rigid) {
@@ -547,7 +550,7 @@ using System.Windows.Forms;
 					// is kept, and since matches are 45 degrees apart only one can apply.
 					if (is_anglesnap) {
 						for (double ii = 0; ii < 2 * Math.PI; ii += Math.PI / 4) {
-							if (Math.Abs( _rectAngle - ii) < 0.1) {
+							if (Math.Abs(Math.IEEERemainder(_rectAngle - ii, 2 * Math.PI)) < 0.1) {
 								_rectAngle = ii;
 								snapangle = ii;
 							}

@@ -191,10 +191,10 @@ public partial class XFloorPlan : Form {
                     }
                     double d = getAngle(hx,hy,x,y);
                     if(is_anglesnap){
-                        // Snap targets are multiples of 45 degrees with 0.05 rad tolerance. Values
-                        // near 2π do not match 0, because no wrap is applied.
+                        // Snap targets are multiples of 45 degrees with 0.05 rad tolerance. The
+                        // difference is wrapped, so values near 2π match 0.
                         for(double I = 0;I<Math.PI*2.0;I+=Math.PI/4.0){
-                            if(Math.Abs(d - I) < 0.05)
+                            if(Math.Abs(Math.IEEERemainder(d - I,Math.PI*2.0)) < 0.05)
                                 snapangle = I;
                         }
                     }
@@ -380,7 +380,7 @@ public partial class XFloorPlan : Form {
                     double py = ((PointD)points[0]).Y;
                     double a = getAngle(px,py,x,y);
                     for(double I = 0;I<Math.PI*2.0;I+=Math.PI/4.0){
-                        if(Math.Abs(a - I) < 0.1)
+                        if(Math.Abs(Math.IEEERemainder(a - I,Math.PI*2.0)) < 0.1)
                             snapangle = I;
                     }
                     if(wall2 != null){
@@ -440,11 +440,11 @@ public partial class XFloorPlan : Form {
     /// Trims a wall outline so it meets a glued neighbour at the corner. Each end's two edge points
     /// are moved to where its edges cross the neighbour's edges. gluemode 1 joins at the
     /// neighbour's start (outline ends 0 and Length-1). gluemode 2 joins at the neighbour's far end
-    /// (around p2index). The bounds array is modified in place and returned, so w.bounds itself
-    /// changes.
+    /// (around p2index). A copy of the bounds is trimmed and returned; w.bounds itself does not
+    /// change.
     /// </summary>
     private PointD[] getWallShape(Wall w){
-        PointD[] pts = w.bounds;
+        PointD[] pts = (PointD[])w.bounds.Clone();
         Wall glue0 = w.gluewall0;
         Wall glue1 = w.gluewall1;
         PointD[] other;
@@ -527,19 +527,17 @@ public partial class XFloorPlan : Form {
     }
     /// <summary>
     /// Intersection of the infinite lines through (x1,y1)-(x2,y2) and (x3,y3)-(x4,y4), not of the
-    /// segments. ua is the parameter along the first line. Parallel lines divide by zero in double
-    /// math, which gives Infinity or NaN rather than throwing. So the result is null only when a
-    /// coordinate comes out negative. A negative result is rejected because the plan has no
-    /// negative coordinates.
+    /// segments. ua is the parameter along the first line. Parallel or coincident lines divide by
+    /// zero in double math, which gives Infinity or NaN rather than throwing; such a point is not
+    /// finite and gives null. A negative result is also rejected because the plan has no negative
+    /// coordinates.
     /// </summary>
     public static double[] getIntersect(double x1, double y1, double x2, double y2, double x3, double y3, double x4, double y4){
         try{
             double ua = ((x4-x3)*(y1-y3)-(y4-y3)*(x1-x3))/((y4-y3)*(x2-x1)-(x4-x3)*(y2-y1));
             double gx2 = x1 + ua * (x2 - x1);
             double gy2 = y1 + ua * (y2 - y1);
-            // NaN compares false with 0, so a NaN intersection from coincident lines is not
-            // filtered here and is returned as a point.
-            if(gx2< 0 || gy2<0)
+            if(gx2< 0 || gy2<0 || double.IsNaN(gx2+gy2) || double.IsInfinity(gx2+gy2))
                 return null;
             return new double[]{gx2,gy2};
         }catch(Exception){

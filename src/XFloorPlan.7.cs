@@ -67,6 +67,7 @@ public partial class XFloorPlan : Form
 			// angle of exactly π becomes 2π and is left as is.
 			if(shape.angle > 2*Math.PI) shape.angle -= 2*Math.PI;
 			shape.recalc();
+			loadProperties(shape);
 			redrawer.Invoke(this, null);
 		};
 		
@@ -249,6 +250,7 @@ public partial class XFloorPlan : Form
 				wall2.unglue(0);
 				wall2.unglue(1);
 			}
+			redrawer.Invoke(this, null);
 		};
 		
 		removewindows.Click += delegate(object a, EventArgs b)
@@ -468,6 +470,7 @@ public partial class XFloorPlan : Form
 				
 				reset(false);
 				shape.recalc();
+				loadProperties(shape);
 				redrawer.Invoke(this, null);
 			}
 		}

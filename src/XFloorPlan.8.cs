@@ -108,7 +108,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 			}
 		} else {
 			// do actions or properties load and element selection
-			if (!(element.Equals("select") && curpoint>=0 && pointd==null)) {
+			if (e.Button==MouseButtons.Right || !(element.Equals("select") && curpoint>=0 && pointd==null)) {
 				if (is_wallsnap) {
 					foreach (Wall ww in walls) { // if found a wall
 						Point [] pts=pointsFromDouble(ww.getBounds());
@@ -122,7 +122,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 								// target instead.
 								if (wall==null || pointd==null || along) { // select wall
 									wall=ww;wall2=null;pointd=null;curpoint=-1;
-									shape=null;shape2=null;
+									shape=null;shape2=null;window=null;
 									loadProperties(wall);
 								} else wall2=ww; // angle intersect line
 							} else wall2=ww; // snap intersect or line stretch
@@ -281,6 +281,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 						}
 					}
 					wall.recalc();
+					wall.pullGlued();
 				} else if (pointd!=null && wall2!=null && wall2==oldwall && is_wallsnap) { // snap glue to other wall
 					// Drop the moved end's old glue before a new glue is set.
 					wall.unglue(pointidx); // glue is changing
@@ -506,7 +507,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 						wall=w;
 						sbp1.Text="Select the first point of the wall";
 						points.Clear(); // delete start and end points
-						curgluemode=0;gluewall=null; // the kept start glue is used
+						curgluemode=0;gluewall=null;wall2=null; // the kept start glue and snap target are used
 					};
 					recompute();
 					redrawer(this,null);

@@ -310,36 +310,16 @@ public partial class XFloorPlan : Form
             }
         }
 
-        if (s.shape != null)
-        {
-            // loadProperties fills the property bar for each restored selection. If a shape, a
-            // wall and a window are all restored, the last call wins, and that is the window.
-            shape = s.shape.clone();
-            loadProperties(shape);
-        }
         if (s.shape2 != null)
             shape2 = s.shape2.clone();
         if (s.shape3 != null)
             shape3 = s.shape3.clone();
 
-	    if (s.wall != null)
-	    {
-            wall = s.wall.clone();
-            loadProperties(wall);
-        }
 	    if (s.wall2 != null)
 	       wall2 = s.wall2.clone();
 		if (s.wall3 != null)
 	       wall3 = s.wall3.clone();
 
-        if (s.window != null)
-        {
-            // The window is cloned against its saved wall reference, so it points at the sheet's
-            // wall object and not at a wall in the new working list.
-            window = s.window.clone(s.window.wall);
-			loadProperties(window);
-		}
-		
         if (s.walls != null)
         {
             walls = new ArrayList();
@@ -360,6 +340,26 @@ public partial class XFloorPlan : Form
         }
         else
             shapes.Clear();
+
+        // The selection is the restored shape, wall and window at the same place in the lists.
+        // loadProperties fills the property bar for each restored selection. If a shape, a wall
+        // and a window are all restored, the last call wins, and that is the window.
+        if (s.shape != null)
+        {
+            shape = (Shape)shapes[s.shapes.IndexOf(s.shape)];
+            loadProperties(shape);
+        }
+        if (s.wall != null)
+        {
+            wall = (Wall)walls[s.walls.IndexOf(s.wall)];
+            loadProperties(wall);
+        }
+        if (s.window != null)
+        {
+            Wall w = (Wall)walls[s.walls.IndexOf(s.window.wall)];
+            window = (Window)w.windows[s.window.wall.windows.IndexOf(s.window)];
+            loadProperties(window);
+        }
     }
 
     /// <summary>
@@ -398,22 +398,15 @@ public partial class XFloorPlan : Form
             }
         }
 
-        if (shape != null)
-            s.shape = shape.clone();
         if (shape2 != null)
             s.shape2 = shape2.clone();
         if (shape3 != null)
             s.shape3 = shape3.clone();
 
-	    if (wall != null)
-	       s.wall = wall.clone();
 		if (wall2 != null)
 	       s.wall2 = wall2.clone();
 	    if (wall3 != null)
 	       s.wall3 = wall3.clone();
-
-        if (window != null)
-            s.window = window.clone(window.wall);
 		
 		// Stores the zoom list position, not the zoom factor itself.
 		s.zoom = tp_zoombox.SelectedIndex;
@@ -436,6 +429,17 @@ public partial class XFloorPlan : Form
         }
         else
 	        s.shapes.Clear();
+
+        // The selection is kept as the sheet's own copies, at the same place in its lists.
+        if (shape != null)
+            s.shape = (Shape)s.shapes[shapes.IndexOf(shape)];
+        if (wall != null)
+            s.wall = (Wall)s.walls[walls.IndexOf(wall)];
+        if (window != null)
+        {
+            Wall w = (Wall)s.walls[walls.IndexOf(window.wall)];
+            s.window = (Window)w.windows[window.wall.windows.IndexOf(window)];
+        }
     }
     /// <summary>
     /// For every wall in source, finds the wall with the same index in dest. It then sets that
@@ -593,6 +597,7 @@ public partial class XFloorPlan : Form
 
             
             redraw();
+            redrawer(this, null);
         }
         catch (Exception ex)
         {
@@ -907,10 +912,11 @@ public partial class XFloorPlan : Form
                     double[] xy = null;
                     if (gluewall0 != null)
                     { // before line
-                        // The new start is where this wall crosses gluewall0's line. gluemode0
-                        // says which end of gluewall0 follows: 1 for its start, 2 for its end.
+                        // The new start is where this wall crosses gluewall0's line, or stays
+                        // where it is when the lines are parallel. gluemode0 says which end of
+                        // gluewall0 follows: 1 for its start, 2 for its end.
                         xy = getIntersect(gluewall0.x0, gluewall0.y0, gluewall0.x1, gluewall0.y1,
-                            wall.x0, wall.y0, wall.x1, wall.y1);
+                            wall.x0, wall.y0, wall.x1, wall.y1) ?? new double[] { wall.x0, wall.y0 };
                         wall.x0 = xy[0];
                         wall.y0 = xy[1];
                         if (wall.gluemode0 == 1)
@@ -929,7 +935,7 @@ public partial class XFloorPlan : Form
                     {
                         // The same applies at the far end, using gluewall1 and gluemode1.
                         xy = getIntersect(gluewall1.x0, gluewall1.y0, gluewall1.x1, gluewall1.y1,
-                            wall.x0, wall.y0, wall.x1, wall.y1);
+                            wall.x0, wall.y0, wall.x1, wall.y1) ?? new double[] { wall.x1, wall.y1 };
                         wall.x1 = xy[0];
                         wall.y1 = xy[1];
                         if (wall.gluemode1 == 1)

@@ -69,4 +69,21 @@ public class EditMenuTests
         Assert.Equal(new object[] { b }, Ui.Get<ArrayList>(f, "walls").ToArray());
         f.Close();
     }
+
+    [Fact]
+    public void EditCutAfterAWallIsClickedCutsThatWallNotTheWindowSelectedBefore()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Wall a = Ui.DrawWall(f, 100, 100, 400, 100);
+        Wall d = Ui.DrawWall(f, 100, 250, 400, 250);
+        Window win = WindowTests.Place(f, a, "Double Pane Window", "3'", 200, 100);
+        Ui.SelectTool(f);
+        Ui.Click(f, 200, 100);
+        Assert.Same(win, Ui.Get<Window>(f, "window"));
+        Ui.Click(f, 300, 250);
+        Ui.MainMenu(f, "Edit", "Cut").PerformClick();
+        Assert.Equal(new object[] { a }, Ui.Get<ArrayList>(f, "walls").ToArray());
+        Assert.Equal(new object[] { win }, a.windows.ToArray());
+        f.Close();
+    }
 }

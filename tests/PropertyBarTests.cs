@@ -125,4 +125,59 @@ public class PropertyBarTests
         Assert.False(Ui.Get<Label>(f, "pbl_endy").Visible);
         f.Close();
     }
+
+    [Fact]
+    public void BlankSizesGiveTheDefaultsAndATextLengthIsRefused()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Shape straight = ShapeTests.PlaceStair(f, "Straight Stair", null, 100, 50);
+        Assert.Equal(new[] { 70.0, 36 }, new[] { straight.length, straight.width });
+        Shape landing = ShapeTests.PlaceStair(f, "Stair Landing", null, 300, 50);
+        Assert.Equal(new[] { 36.0, 36 }, new[] { landing.length, landing.width });
+        Shape spiral = ShapeTests.PlaceStair(f, "Spiral Stair", null, 450, 50);
+        Assert.Equal(new[] { 70.0, 36 }, new[] { spiral.length, spiral.width });
+
+        Wall w = Ui.DrawWall(f, 100, 250, 400, 250);
+        Field(f, "pbt_length", "abc");
+        Assert.Equal("Error", Apply(f));
+        Assert.Equal(300, w.length, 6);
+        Assert.Equal("25'0\"", Ui.Get<TextBox>(f, "pbt_length").Text.Trim());
+        f.Close();
+    }
+
+    [Fact]
+    public void ARefusedWindowPositionOrWidthIsRestoredAsASize()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Wall w = Ui.DrawWall(f, 100, 100, 400, 100);
+        Window win = SelectWindow(f, w, "Single Pane Window", "3'", 200);
+        Field(f, "pbt_startx", "30'");
+        Assert.Equal("Error", Apply(f));
+        Field(f, "pbt_width", "30'");
+        Assert.Equal("Error", Apply(f));
+        Field(f, "pbt_width", "abc");
+        Assert.Equal("Error", Apply(f));
+        Assert.Null(Apply(f));            // the restored texts apply as they stand
+        Assert.Equal(new[] { 100.0, 36 }, new[] { win.X, win.Width });
+        f.Close();
+    }
+
+    [Fact]
+    public void ARefusedSpiralAngleLeavesTheStairAndIsRestoredWithItsDecimals()
+    {
+        XFloorPlan f = Ui.NewForm();
+        CurvedStair s = (CurvedStair)ShapeTests.PlaceStair(f, "Spiral Stair", "4'0\"", 200, 100);
+        Field(f, "pbt_endx", "12.5");
+        Field(f, "pbt_angle", "33.69");
+        Assert.Null(Apply(f));
+        Field(f, "pbt_startx", "5'");
+        Field(f, "pbt_endx", "x");
+        Assert.Equal("Error", Apply(f));
+        Assert.Equal(200, s.x0);
+        Assert.Equal(12.5, double.Parse(Ui.Get<TextBox>(f, "pbt_endx").Text), 1);
+        Field(f, "pbt_angle", "x");
+        Assert.Equal("Error", Apply(f));
+        Assert.Equal(33.69, double.Parse(Ui.Get<TextBox>(f, "pbt_angle").Text), 1);
+        f.Close();
+    }
 }

@@ -113,6 +113,7 @@ public class ShapeTests
         Ui.Click(f, 293, 297);
         Assert.Equal(253, s.points[corner].X, 6);
         Assert.Equal(297, s.points[corner].Y, 6);
+        Assert.Equal(Ui.Call(f, "sizeToString", s.x0), Ui.Get<TextBox>(f, "pbt_startx").Text);
         f.Close();
     }
 
@@ -157,6 +158,75 @@ public class ShapeTests
         Assert.Equal(330, s.points[point].X, 6);
         Assert.Equal(200, s.points[point].Y, 6);
         Assert.True(s.points[8].Y > 200);
+        f.Close();
+    }
+
+    [Fact]
+    public void FlipReloadsThePropertyBar()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Shape s = PlaceStair(f, "Straight Stair", "10 steps", 200, 100);
+        Ui.MenuItem(RightClickShape(f, 218, 140), "Flip").PerformClick();
+        Assert.Equal(Ui.Call(f, "sizeToString", s.x0), Ui.Get<TextBox>(f, "pbt_startx").Text);
+        Assert.Equal("90.00", Ui.Get<TextBox>(f, "pbt_angle").Text);
+        Assert.Null(Ui.Modal(() => Ui.Get<Button>(f, "pb_apply").PerformClick()));
+        Assert.Equal(Math.PI / 2, s.angle, 6);
+        f.Close();
+    }
+
+    [Fact]
+    public void TurningMatchesADirectionJustBelowLevel()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Shape s = PlaceStair(f, "Straight Stair", "10 steps", 450, 100);
+        Ui.SelectTool(f);
+        Ui.Click(f, s.points[8].X, s.points[8].Y);
+        Ui.Move(f, 450, 100);
+        Ui.Click(f, 450, 100);
+        Ui.Move(f, 510, 101);             // turned to 1 degree below level
+        Ui.Click(f, 510, 101);
+        Assert.Equal(0, s.angle);
+        f.Close();
+    }
+
+    [Theory]
+    [InlineData(150, 300, 305, 245)]
+    [InlineData(305, 245, 150, 300)]
+    public void CornerGlueMatchesADirectionJustBelowLevel(double x1, double y1, double x2, double y2)
+    {
+        XFloorPlan f = Ui.NewForm();
+        Ui.DrawWall(f, 100, 300, 400, 300);
+        Ui.DrawWall(f, 350, 200, 260, 290);   // at 225 degrees, so no side runs at 360
+        Shape s = PickRigid(f, PlaceStair(f, "Straight Stair", "10 steps", 30, 30), 0);
+        Ui.Click(f, x1, y1);              // the two walls, in either order
+        Ui.Click(f, x2, y2);
+        Ui.Move(f, 257, 297);             // where the first wall's upper face meets the second
+        Ui.Click(f, 257, 297);
+        Ui.Move(f, 297, 298);             // along the first wall, just below level
+        Ui.Click(f, 297, 298);
+        Assert.Equal(new[] { 257.24, 297, 0 }, new[] { Math.Round(s.x0, 2), s.y0, s.angle });
+        f.Close();
+    }
+
+    [Theory]
+    [InlineData(4, 595, 5)]
+    [InlineData(5, 5, 5)]
+    [InlineData(6, 595, 5)]
+    [InlineData(7, 2, 2)]
+    public void ASideHandleMovedWhereItsCrossingIsNegativeLeavesTheDrag(int point, double x, double y)
+    {
+        XFloorPlan f = Ui.NewForm();
+        Shape s = PlaceStair(f, "Straight Stair", "10 steps", 100, 100, "160");
+        Ui.SelectTool(f);
+        Ui.Click(f, s.points[8].X, s.points[8].Y);
+        PointD p = s.points[point];
+        Ui.Move(f, p.X, p.Y);
+        Ui.Click(f, p.X, p.Y);
+        Ui.Move(f, p.X, p.Y);
+        Ui.Move(f, x, y);                 // a side's line meets the page edge before this point
+        Ui.Click(f, x, y);
+        Assert.InRange(s.length, 79.0, 81.0);  // the size of the last move that had a crossing
+        Assert.InRange(s.width, 35.0, 37.0);
         f.Close();
     }
 }

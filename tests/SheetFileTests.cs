@@ -60,13 +60,50 @@ public class SheetFileTests
     }
 
     [Fact]
-    public void EmptyAndDuplicateSheetNamesAreRefused()
+    public void EmptyDuplicateAndNonAlphanumericSheetNamesAreRefused()
     {
         XFloorPlan f = Ui.NewForm();
         Assert.NotNull(SheetDialog(f, 2, ""));
-        Assert.NotNull(SheetDialog(f, 2, "Floor 1"));
+        Assert.Equal("Error", SheetDialog(f, 2, "Floor 1"));
+        Assert.Equal("Error", SheetDialog(f, 2, "Bed & Bath"));
         Assert.Equal(new[] { "Floor 1" }, Names(f));
         Assert.Equal(1, Ui.Get<ComboBox>(f, "sheetbox").Items.Count);
+        Assert.Null(SheetDialog(f, 2, "Second"));
+        Assert.Equal("Error", SheetDialog(f, 3, "Floor 1"));
+        Assert.Equal("Error", SheetDialog(f, 3, "Bed & Bath"));
+        Assert.Equal(new[] { "Floor 1", "Second" }, Names(f));
+        f.Close();
+    }
+
+    [Fact]
+    public void TheSelectionAfterASheetSwitchIsTheSheetsOwnItem()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Ui.DrawWall(f, 100, 100, 300, 100);
+        Ui.SelectTool(f);
+        Ui.Click(f, 200, 100);
+        SheetDialog(f, 2, "Second");
+        SwitchTo(f, 0);
+        Wall w = Ui.Get<Wall>(f, "wall");
+        Assert.Same(Walls(f)[0], w);
+        Assert.Equal(new[] { 100.0, 100, 300, 100 }, new[] { w.x0, w.y0, w.x1, w.y1 });
+        Assert.Equal("8'4\"", Ui.Get<TextBox>(f, "pbt_startx").Text.Trim());
+
+        Window win = WindowTests.Place(f, w, "Single Pane Window", "2'", 150, 100);
+        Ui.SelectTool(f);
+        Ui.Click(f, 150, 100);
+        SwitchTo(f, 1);
+        SwitchTo(f, 0);
+        Assert.Same(((Wall)Walls(f)[0]).windows[0], Ui.Get<Window>(f, "window"));
+
+        Shape s = ShapeTests.PlaceStair(f, "Straight Stair", "10 steps", 400, 100);
+        SwitchTo(f, 1);
+        SwitchTo(f, 0);
+        Assert.Same(Ui.Get<ArrayList>(f, "shapes")[0], Ui.Get<Shape>(f, "shape"));
+        Ui.SelectTool(f);
+        Ui.Click(f, 200, 100);
+        Ui.Key(f, Keys.Delete);
+        Assert.Empty(Walls(f));
         f.Close();
     }
 
@@ -98,7 +135,7 @@ public class SheetFileTests
         f.Close();
     }
 
-    static string TempFile()
+    internal static string TempFile()
     {
         return Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xfp");
     }
@@ -194,6 +231,27 @@ public class SheetFileTests
         Assert.Equal(outline, Outline((Wall)Walls(g)[0]));
         SwitchTo(g, 1);
         Assert.Equal(outline, Outline((Wall)Walls(g)[0]));
+        File.Delete(path);
+        g.Close();
+    }
+
+    [Fact]
+    public void StairsWithNoRailsKeepThemAcrossSaveAndOpen()
+    {
+        XFloorPlan f = Ui.NewForm();
+        foreach (string item in new[] { "Straight Stair", "Spiral Stair" })
+        {
+            ShapeTests.PlaceStair(f, item, item == "Spiral Stair" ? "4'0\"" : "10 steps", item == "Spiral Stair" ? 300 : 100, 100);
+            Ui.Get<ComboBox>(f, "pb_box").SelectedItem = "No Rails";
+            Assert.Null(Ui.Modal(() => Ui.Get<Button>(f, "pb_apply").PerformClick()));
+        }
+        string path = TempFile();
+        Ui.Call(f, "saveFile", path);
+        f.Close();
+
+        XFloorPlan g = Ui.NewForm();
+        Ui.Call(g, "loadFile", path);
+        Assert.Equal(new[] { false, false }, Ui.Get<ArrayList>(g, "shapes").Cast<Shape>().Select(x => x is Stair ? ((Stair)x).rails : ((CurvedStair)x).rails));
         File.Delete(path);
         g.Close();
     }

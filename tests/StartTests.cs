@@ -45,6 +45,15 @@ public class StartTests
     }
 
     [Fact]
+    public void ThePageIsDrawnWithItsBorderAtStart()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Assert.Equal(Color.Black.ToArgb(), Ui.Pixel(f, 0, 0).ToArgb());
+        Assert.Equal(Color.White.ToArgb(), Ui.Pixel(f, 100, 100).ToArgb());
+        f.Close();
+    }
+
+    [Fact]
     public void MouseMoveShowsThePositionInFeetAndInches()
     {
         XFloorPlan f = Ui.NewForm();

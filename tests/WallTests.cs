@@ -95,7 +95,10 @@ public class WallTests
         Assert.Same(a, b.gluewall0);
         Assert.Equal(new[] { 300.0, 100 }, new[] { b.x0, b.y0 });
 
-        Wall c = Ui.DrawWall(f, 450, 50, 450, 200);
+        Ui.Click(f, 450, 50);             // the same tool, two clicks in free space
+        Ui.Click(f, 450, 200);
+        Wall c = Ui.Get<Wall>(f, "wall");
+        Assert.Equal(3, Ui.Get<System.Collections.ArrayList>(f, "walls").Count);
         Assert.Null(c.gluewall0);
         Assert.Null(c.gluewall1);
         Assert.Equal(new[] { 450.0, 50 }, new[] { c.x0, c.y0 });
@@ -143,6 +146,115 @@ public class WallTests
         Assert.Same(a, d.gluewall0);
         Assert.Equal(2, d.gluemode0);
         Assert.Equal(0, a.gluemode0);
+        f.Close();
+    }
+
+    [Fact]
+    public void AngleSnapMatchesJustBelowLevel()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Ui.Tool(f, "Walls", "Sheetrock", "6\"");
+        Ui.Click(f, 100, 100);
+        Ui.Move(f, 300, 103.5);           // 1 degree below level
+        Ui.Click(f, 300, 103.5);
+        Wall w = Ui.Get<Wall>(f, "wall");
+        Assert.Equal(0, w.angle);
+        Assert.Equal(100, w.y1, 6);
+
+        Ui.SelectTool(f);
+        Ui.Click(f, 200, 100);
+        Ui.Move(f, 300, 100);
+        Ui.Click(f, 300, 100);
+        Ui.Move(f, 400, 103.5);           // its end dragged 1 degree below level
+        Ui.Click(f, 400, 103.5);
+        Assert.Equal(100, w.y1, 6);
+        Assert.Equal(400, w.x1, 0);
+        f.Close();
+    }
+
+    [Fact]
+    public void AWallGoingOnInLineWithAnotherStaysOnTheLine()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Wall a = Ui.DrawWall(f, 75, 52, 225, 52);
+        Ui.Click(f, 150, 52);             // picks A to snap to
+        Ui.Move(f, 225, 52);
+        Ui.Click(f, 225, 52);             // B starts on A's end
+        Ui.Move(f, 325, 52);
+        Ui.Click(f, 325, 52);
+        foreach (Wall w in Ui.Get<System.Collections.ArrayList>(f, "walls"))
+            Assert.Equal(new[] { 52.0, 52 }, new[] { w.y0, w.y1 });
+        Assert.Equal(325, a.x1, 6);
+        string path = SheetFileTests.TempFile();
+        Ui.Call(f, "saveFile", path);
+        Assert.DoesNotContain("NaN", System.IO.File.ReadAllText(path));
+        System.IO.File.Delete(path);
+
+        Wall c = Ui.DrawWall(f, 360, 52, 500, 52);
+        Ui.SelectTool(f);
+        Ui.Click(f, 430, 52);
+        Ui.Move(f, 360, 52);
+        Ui.Click(f, 360, 52);
+        Ui.Click(f, 150, 52);             // C's start dragged onto A's end
+        Ui.Move(f, 325, 52);
+        Ui.Click(f, 325, 52);
+        Ui.Click(f, 430, 52);
+        Ui.Key(f, Keys.Right);            // C, then A, moved along the line of the wall glued to it
+        Ui.Click(f, 150, 52);
+        Ui.Key(f, Keys.Right);
+        Assert.Equal(new[] { 345.0, 52, 345, 52 }, new[] { a.x1, a.y1, c.x0, c.y0 });
+        f.Close();
+    }
+
+    [Fact]
+    public void AGluedEndThatIsDraggedOrAppliedStaysAndTheGluedWallFollows()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Wall[] corner = Ui.DrawCorner(f);
+        Wall a = corner[0], b = corner[1];
+        Ui.SelectTool(f);
+        Ui.Click(f, 200, 100);
+        Ui.Move(f, 300, 100);
+        Ui.Click(f, 300, 100);
+        Ui.Move(f, 350, 120);
+        Ui.Click(f, 350, 120);
+        Assert.Equal(new[] { 350.0, 120, 350, 120 }, new[] { a.x1, a.y1, b.x0, b.y0 });
+
+        Ui.Get<TextBox>(f, "pbt_startx").Text = "8'4\"";
+        Ui.Get<TextBox>(f, "pbt_starty").Text = "8'4\"";
+        Ui.Get<TextBox>(f, "pbt_angle").Text = "0";
+        Ui.Get<TextBox>(f, "pbt_length").Text = "20'";
+        Ui.Get<Button>(f, "pb_apply").PerformClick();
+        Assert.Equal(new[] { 340.0, 100, 340, 100 }, new[] { a.x1, a.y1, b.x0, b.y0 });
+        f.Close();
+    }
+
+    [Fact]
+    public void RightClickOnASelectedWallsHandleOpensTheWallMenu()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Ui.DrawWall(f, 100, 100, 300, 100);
+        Ui.SelectTool(f);
+        Ui.Click(f, 150, 100);
+        Ui.Move(f, 200, 100);             // over the middle handle
+        Ui.Click(f, 200, 100, MouseButtons.Right);
+        Assert.Null(Ui.Get<PointD>(f, "pointd"));
+        Assert.Equal("Add Windows and Doors", Ui.LastMenu().Items[7].Text);
+        f.Close();
+    }
+
+    [Theory]
+    [InlineData("Delete")]
+    [InlineData("Unglue")]
+    public void TheCornerJoinGoesWithTheGlue(string item)
+    {
+        XFloorPlan f = Ui.NewForm();
+        Ui.DrawCorner(f);
+        Assert.True(Gray(Ui.Pixel(f, 301, 98.5)));   // A's mitred end, outside its own square end
+        Ui.SelectTool(f);
+        Ui.Click(f, 300, 200, MouseButtons.Right);
+        Ui.MenuItem(Ui.LastMenu(), item).PerformClick();
+        Assert.True(White(Ui.Pixel(f, 301, 98.5)));
         f.Close();
     }
 }

@@ -100,11 +100,11 @@ public class WindowTests
     }
 
     // Sets the row dialog's fields: type, width, origin, step, number, mid-point box, initial step.
-    static Action<Form> Row(string type, int width, string origin, string step, int number, bool mid, string init, bool apply = true)
+    static Action<Form> Row(string type, string width, string origin, string step, int number, bool mid, string init, bool apply = true)
     {
         return d => {
             Box<ComboBox>(d, 0).SelectedItem = type;
-            Box<ComboBox>(d, 1).SelectedIndex = width;
+            Box<ComboBox>(d, 1).Text = width;
             Box<ComboBox>(d, 2).SelectedItem = origin;
             Box<TextBox>(d, 0).Text = step;
             Box<ComboBox>(d, 3).SelectedIndex = number;
@@ -130,7 +130,7 @@ public class WindowTests
     {
         XFloorPlan f = Ui.NewForm();
         Wall w = Ui.DrawWall(f, 50, 100, 290, 100);
-        RowDialog(f, Row("Single Pane Window", 4, "Point 0", "4'", 0, false, "4'"));
+        RowDialog(f, Row("Single Pane Window", "2'6\"", "Point 0", "4'", 0, false, "4'"));
         Assert.Equal(new[] { 48.0, 96, 144, 192 }, Positions(w));
         Window first = (Window)w.windows[0];
         Assert.Equal(30, first.Width);
@@ -144,7 +144,7 @@ public class WindowTests
     {
         XFloorPlan f = Ui.NewForm();
         Wall w = Ui.DrawWall(f, 50, 100, 290, 100);
-        RowDialog(f, Row("Single Pane Window", 4, "Mid-Point", "4'", 0, true, "4'"));
+        RowDialog(f, Row("Single Pane Window", "2'6\"", "Mid-Point", "4'", 0, true, "4'"));
         Assert.Equal(new[] { 120.0, 168, 72, 216, 24 }, Positions(w));
         f.Close();
     }
@@ -154,7 +154,7 @@ public class WindowTests
     {
         XFloorPlan f = Ui.NewForm();
         Wall w = Ui.DrawWall(f, 50, 100, 290, 100);
-        RowDialog(f, Row("Single Door", 4, "Point 1", "4'", 2, false, "2'"));
+        RowDialog(f, Row("Single Door", "2'6\"", "Point 1", "4'", 2, false, "2'"));
         Assert.Equal(new[] { 216.0, 168 }, Positions(w));
         Assert.Equal(Window.SINGLE, ((Window)w.windows[0]).doortype);
         f.Close();
@@ -165,9 +165,44 @@ public class WindowTests
     {
         XFloorPlan f = Ui.NewForm();
         Wall w = Ui.DrawWall(f, 50, 100, 290, 100);
-        RowDialog(f, Row("Single Pane Window", 4, "Point 0", "4'", 0, false, "4'", false));
+        RowDialog(f, Row("Single Pane Window", "2'6\"", "Point 0", "4'", 0, false, "4'", false));
         Assert.False(Ui.Get<Form>(f, "addwindowsframe").Visible);
-        RowDialog(f, Row("Single Pane Window", 4, "Point 0", "0", 0, false, "4'"));
+        RowDialog(f, Row("Single Pane Window", "2'6\"", "Point 0", "0", 0, false, "4'"));
+        Assert.Empty(w.windows);
+        f.Close();
+    }
+
+    [Fact]
+    public void AnItemPlacedNearAWallsEndIsKeptInsideIt()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Wall w = Ui.DrawWall(f, 50, 100, 350, 100);
+        Window d = Place(f, w, "Single Door", "4'0\"", 338, 100);
+        Assert.Equal(new[] { 276.0, 48 }, new[] { d.X, d.Width });
+        Assert.NotNull(d.bounds);
+        Ui.SelectTool(f);
+        Ui.Click(f, 100, 100);
+        Assert.Same(w, Ui.Get<Wall>(f, "wall"));
+        f.Close();
+    }
+
+    [Fact]
+    public void RowOfATypedWidthFromPointOneOrTheMidPointPlacesWhatFits()
+    {
+        XFloorPlan f = Ui.NewForm();
+        Wall w = Ui.DrawWall(f, 50, 100, 290, 100);
+        RowDialog(f, Row("Double Door", "3'", "Point 1", "5'", 4, false, "3'"));
+        Assert.Equal(new[] { 204.0, 144, 84, 24 }, Positions(w));
+        Assert.Equal(36, ((Window)w.windows[0]).Width);
+        w.windows.Clear();
+        RowDialog(f, Row("Single Pane Window", "3'3\"", "Mid-Point", "4'", 0, false, "4'"));
+        Assert.Equal(new[] { 144.0, 96, 192, 48 }, Positions(w));
+        Assert.Equal(39, ((Window)w.windows[0]).Width);
+        w.windows.Clear();
+        RowDialog(f, Row("Single Pane Window", "3'3\"", "Mid-Point", "4'", 2, true, "4'"));
+        Assert.Equal(new[] { 120.0, 168 }, Positions(w));
+        w.windows.Clear();
+        RowDialog(f, Row("Single Pane Window", "abc", "Point 0", "4'", 0, false, "4'"));
         Assert.Empty(w.windows);
         f.Close();
     }
