@@ -292,7 +292,9 @@ private void loadToolPanel()
     else zoom = Math.Min((double)planpanel.ClientSize.Width/pagesize.Width,(double)planpanel.ClientSize.Height/pagesize.Height);
     if (planbox != null)
     { planbox.Size = new Size((int)(pagesize.Width*zoom),(int)(pagesize.Height*zoom));
+      Image old = planbox.Image;
       planbox.Image = new Bitmap((int)(pagesize.Width*zoom),(int)(pagesize.Height*zoom));
+      old.Dispose();
       if (redrawer != null) redrawer(this,null);
     }
   }; tp_zoombox.SelectedIndexChanged += zoombox;

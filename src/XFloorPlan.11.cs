@@ -158,9 +158,10 @@ public partial class XFloorPlan: Form {
                     pbt_length.Text = window.panes + "";
                     return;
                 }
-                // The position is the centre along the host wall. The next check also makes sure
-                // the full width, centre ± width/2, stays inside the wall's length.
-                if (d2 < 0 || d2 > window.wall.length - window.Width / 2) {
+                // The position is the centre along the host wall, checked with the narrower of the
+                // old and new widths. The next check also makes sure the full new width, centre ±
+                // width/2, stays inside the wall's length.
+                if (d2 < 0 || d2 > window.wall.length - Math.Min(window.Width, f2) / 2) {
                     MessageBox.Show("Illegal " + kind + " position!", "Error");
                     pbt_startx.Text = sizeToString(window.X);
                     return;
@@ -711,10 +712,10 @@ public partial class XFloorPlan: Form {
     }
 
     private void loadShape(Shape sh) {
-        // A pasted item is placed a quarter of the visible panel in from the scroll offset,
+        // A pasted item is placed a quarter of the visible panel in from the scroll position,
         // converted from screen to plan units by dividing by zoom.
-        double x1 = (planbox.AutoScrollOffset.X + planpanel.Width / 4) / zoom;
-        double y1 = (planbox.AutoScrollOffset.Y + planpanel.Height / 4) / zoom;
+        double x1 = (-planpanel.AutoScrollPosition.X + planpanel.Width / 4) / zoom;
+        double y1 = (-planpanel.AutoScrollPosition.Y + planpanel.Height / 4) / zoom;
         if (sh!=null) {
             Shape sh2 = sh.clone();
             sh2.x0 = x1;
@@ -729,8 +730,8 @@ public partial class XFloorPlan: Form {
     }
 
     private void loadWall(Wall w) {
-        double x1 = (planbox.AutoScrollOffset.X + planpanel.Width / 4) / zoom;
-        double y1 = (planbox.AutoScrollOffset.Y + planpanel.Height / 4) / zoom;
+        double x1 = (-planpanel.AutoScrollPosition.X + planpanel.Width / 4) / zoom;
+        double y1 = (-planpanel.AutoScrollPosition.Y + planpanel.Height / 4) / zoom;
         if (w!=null) {
             Wall wa = w.clone();
             wa.x0 = x1;

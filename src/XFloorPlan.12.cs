@@ -18,15 +18,16 @@ public partial class XFloorPlan : Form {
       XmlElement fp = doc.DocumentElement;
 		
       // The page size comes from the root element, whose children are all taken to be sheets.
-      pagesize = new Size(int.Parse(fp.GetAttribute("width")),
+      // The plan's page size and sheets are replaced only once the whole file has been read.
+      Size size = new Size(int.Parse(fp.GetAttribute("width")),
                           int.Parse(fp.GetAttribute("height")));
 
       // One sheet is made for every child node of the root element, in document order.
-      sheets = new Sheet[fp.ChildNodes.Count];
+      Sheet[] loaded = new Sheet[fp.ChildNodes.Count];
       for (int s=0;s<fp.ChildNodes.Count;s++) {
         XmlNode s_node = fp.ChildNodes[s];
         Sheet sheet = new Sheet(s_node.Attributes["name"].Value);
-        sheets[s] = sheet;
+        loaded[s] = sheet;
 
         // Enumerate all child nodes in the sheet
         for (int c=0;c<s_node.ChildNodes.Count;c++) {
@@ -118,6 +119,8 @@ public partial class XFloorPlan : Form {
         }
       }
 
+      pagesize = size;
+      sheets = loaded;
       // The glue references are resolved only after every wall of the sheet exists. Lookup is by
       // index within the same sheet, and the first match wins.
       sheetbox.Items.Clear();
@@ -158,6 +161,7 @@ public partial class XFloorPlan : Form {
       redrawer(this,null);
     } catch (Exception e) {
       Console.WriteLine(e.Message + "\n" + e.StackTrace);
+      MessageBox.Show("Can't open " + path + ": " + e.Message, "Error");
     }
   }
 
@@ -169,13 +173,16 @@ public partial class XFloorPlan : Form {
       ArrayList sheetlist = new ArrayList();
       Sheet sheet        = null;
       Wall wall1          = null;
+      Size size           = pagesize;
 
       // This streaming variant relies on element order: glue and window elements are attached to
-      // the most recently read wall, and walls and shapes to the most recently read sheet.
-      while (reader.Read()) {
+      // the most recently read wall, and walls and shapes to the most recently read sheet. End tags
+      // carry no attributes and are passed over.
+      using (reader) while (reader.Read()) {
+        if (reader.NodeType != XmlNodeType.Element) continue;
 
         if (reader.Name.Equals("XFloorPlan")) {
-          pagesize = new Size(int.Parse(reader.GetAttribute("width")),
+          size = new Size(int.Parse(reader.GetAttribute("width")),
                              int.Parse(reader.GetAttribute("height")));
         }
 
@@ -234,6 +241,7 @@ public partial class XFloorPlan : Form {
             curvedstair.stepwidth = double.Parse(reader.GetAttribute("stepwidth"));
             curvedstair.stepsize = double.Parse(reader.GetAttribute("stepsize"));
             curvedstair.steps = int.Parse(reader.GetAttribute("steps"));
+            curvedstair.rails = reader.GetAttribute("rails").Equals("true");
           } else if (shapetype == Shape.Stair) {
             shape = new Stair(x0,y0);
             Stair stair = (Stair)shape;
@@ -242,6 +250,7 @@ public partial class XFloorPlan : Form {
             stair.folding = reader.GetAttribute("folding").Equals("true");
             stair.stepsize = double.Parse(reader.GetAttribute("stepsize"));
             stair.steps = int.Parse(reader.GetAttribute("steps"));
+            stair.rails = reader.GetAttribute("rails").Equals("true");
           } else if (shapetype == Shape.StairLanding) {
             shape = new StairLanding(x0,y0);
             StairLanding stairlanding = (StairLanding)shape;
@@ -259,7 +268,8 @@ public partial class XFloorPlan : Form {
       }
 
       // The sheet array is sized only after the whole stream is read, because the number of sheets
-      // is not known in advance.
+      // is not known in advance; the page size is also taken only then.
+      pagesize = size;
       sheets = new Sheet[sheetlist.Count];
 
       sheetbox.Items.Clear();
@@ -288,11 +298,15 @@ public partial class XFloorPlan : Form {
       Wall.INDEX = lastindex;
 
       sheetbox.SelectedIndex = 0;
+      // As in loadFile, recompute gives the curved walls of each sheet their centres.
+      for (int s=sheets.Length-1;s>0;s--) { downloadSheet(sheets[s]); recompute(); uploadSheet(sheets[s]); }
       downloadSheet(sheets[0]);
       cursheet = sheets[0];
+      recompute();
       redrawer(this,null);
     } catch (Exception e) {
       Console.WriteLine(e.Message + "\n" + e.StackTrace);
+      MessageBox.Show("Can't open " + path + ": " + e.Message, "Error");
     }
   }
 
@@ -310,7 +324,7 @@ public partial class XFloorPlan : Form {
 
     for (int s=0;s<sheets.Length;s++) {
       Sheet sheet = sheets[s];
-      output.Append("<sheet name=\"" + sheet.name + "\">\n");
+      output.Append("<sheet name=\"" + System.Security.SecurityElement.Escape(sheet.name) + "\">\n");
       foreach (Wall wall in sheet.walls) {
         output.Append("<wall index=\"" + wall.index + 
                             "\" x0=\"" + wall.x0 + 
@@ -466,12 +480,14 @@ public partial class XFloorPlan : Form {
   }
 
   private void redraw(object sender,EventArgs e) {
-    // The off-screen bitmap is made at the picture box image size, and made again when a zoom
-    // has changed that size.
+    // The off-screen bitmap is made at the picture box image size, and made again, the old one
+    // released, when a zoom has changed that size.
+    if (plan != null && plan.Size != planbox.Image.Size) { plan.Dispose(); plan = null; }
     if (plan == null || plan.Size != planbox.Image.Size) plan = new Bitmap(planbox.Image.Width,planbox.Image.Height);
     Graphics g = Graphics.FromImage(plan);
+    Pen p_gray = new Pen(b_gray);
     g.Clear(Color.White);
-    g.DrawRectangle(new Pen(Color.Black),new Rectangle(0,0,planbox.Image.Width-1,planbox.Image.Height-1));
+    g.DrawRectangle(p_black,new Rectangle(0,0,planbox.Image.Width-1,planbox.Image.Height-1));
 
 
     // Each wall polygon is scaled by zoom and rounded to whole pixels before it is filled and
@@ -483,7 +499,7 @@ public partial class XFloorPlan : Form {
         list[i] = new Point((int)Math.Round(wallshape[i].X*zoom),(int)Math.Round(wallshape[i].Y*zoom));
       g.FillPolygon(b_gray,list);
       
-      g.DrawPolygon(new Pen(b_gray),list);
+      g.DrawPolygon(p_gray,list);
 
       foreach (Window wind in wall1.windows) {
         // A window is drawn only when its far edge, its center plus half its width, lies before
@@ -631,6 +647,9 @@ public partial class XFloorPlan : Form {
     Graphics g2 = Graphics.FromImage(planbox.Image);
     g2.DrawImage(plan,new Point(0,0));
     planbox.Refresh();
+    g.Dispose();
+    g2.Dispose();
+    p_gray.Dispose();
   }
 
   /// <summary>
@@ -665,10 +684,10 @@ public partial class XFloorPlan : Form {
     }
 
     menu.Items.AddRange(items);
-    menu.Items.Insert(0,new ToolStripSeparator());
+    menu.Items.Insert(0,new ToolStripLabel());
     menu.Items.Add(new ToolStripSeparator());
     menu.Items.Add("Cancel");
-    // Item 0 is the separator inserted above, so setting its text labels the menu with the slot
+    // Item 0 is the label inserted above, so setting its text labels the menu with the slot
     // number.
     menu.Items[0].Text = (order==1?1:order==2?2:3).ToString();
 
@@ -693,8 +712,8 @@ public partial class XFloorPlan : Form {
       if (copywall == null) return;
       // The copy is cloned, so pasting the same wall twice gives two independent walls.
       Wall wall2 = copywall.clone();
-      wall2.x0 = x2 * zoom;
-      wall2.y0 = y2 * zoom;
+      wall2.x0 = x2 / zoom;
+      wall2.y0 = y2 / zoom;
       // As in loading, the end point is derived from the new start, the length and the angle, with
       // y subtracted for the downward screen axis.
       wall2.x1 = wall2.x0 + wall2.length*Math.Cos(wall2.angle);

@@ -577,6 +577,8 @@ class CurvedStair : Shape
 				g.DrawEllipse(p_black, rs);
 			}
 		}
+		p_1.Dispose();
+		p_2.Dispose();
 	}
 }
 

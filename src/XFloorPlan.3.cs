@@ -490,6 +490,7 @@ public partial class XFloorPlan : Form
 		pts[3] = new Point ((int)Math.Round (stair.points[3].X * zoom), 
 			(int)Math.Round (stair.points[3].Y * zoom));
 		g.DrawPolygon (p_blue, pts);
+		p_blue.Dispose ();
 
 		string text = "";
 		if (curpoint == 9) {

@@ -17,8 +17,10 @@ public partial class XFloorPlan : System.Windows.Forms.Form {
         cs.getCenterPoint();
         double mouse_radius = Math.Sqrt(((double)(x1 - cs.cx) * (double)(x1 - cs.cx)) + ((double)(y1 - cs.cy) * (double)(y1 - cs.cy)));
         // Angle of the cursor measured relative to the stair's own rotation, so the handle math
-        // below works in the unrotated frame.
+        // below works in the unrotated frame. A negative difference is turned into the same
+        // direction within 0..2π.
         double mouse_angle = getAngle(cs.cx, cs.cy, x1, y1) - cs.angle;
+        if (mouse_angle < 0) mouse_angle += Math.PI * 2;
 
         double radius = cs.stepwidth;
         double begin_angle = cs.angle0;
@@ -116,6 +118,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form {
             sds3[i2] = new Point((int)Math.Round(t2.X * zoom), (int)Math.Round(t2.Y * zoom));
         }
         g.DrawPolygon(p, sds3);
+        p.Dispose();
 
         String sds5 = "";
 

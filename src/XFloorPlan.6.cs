@@ -242,7 +242,7 @@ public partial class XFloorPlan : Form {
                     }
                     graphics.DrawLine(pen,gx1,gy1,gx1+(int)(plan.Width*Math.Cos(wall.angle)),gy1-(int)(plan.Width*Math.Sin(wall.angle)));
                     graphics.DrawLine(pen,gx1,gy1,gx1-(int)(plan.Width*Math.Cos(wall.angle)),gy1+(int)(plan.Width*Math.Sin(wall.angle)));
-                    if(gluemode==0 && snapangle<0 && curvesnap == 0)
+                    if(gluemode==0 && curvesnap == 0)
                         planbox.Refresh();
                 }
                 if(gluemode > 0){
@@ -293,6 +293,8 @@ public partial class XFloorPlan : Form {
                         graphics.DrawImage(plan,new Point(0,0));
                         planbox.Refresh();
                     }
+                graphics.Dispose();
+                pen.Dispose();
             }
         }else{
             if(wall2 != null && is_wallsnap){
@@ -344,7 +346,7 @@ public partial class XFloorPlan : Form {
                         graphics.DrawLine(pen,gx2-6,gy2,gx2+6,gy2);
                     }else if(gluemode2 == 3){
                         pen.DashStyle = DashStyle.Dash;
-                        if(gx1 != gx2){
+                        if(gx1 != gx2 || wall2.curved){
                             if(!wall2.curved){
                                 double m = 1.0*(gy2 - gy1)/(gx2-gx1);
                                 double c = gy1 - m*gx1;

@@ -208,6 +208,23 @@ public class ShapeTests
         f.Close();
     }
 
+    [Fact]
+    public void ASpiralsStartHandleDraggedBelowItsTurnKeepsAnAngleWithinOneTurn()
+    {
+        XFloorPlan f = Ui.NewForm();
+        CurvedStair s = (CurvedStair)PlaceStair(f, "Spiral Stair", "4'0\"", 200, 200, "270");
+        Ui.SelectTool(f);
+        Ui.Click(f, s.cx + 36, s.cy);     // on the treads
+        PointD p = s.points[10];
+        Ui.Move(f, p.X, p.Y);
+        Ui.Click(f, p.X, p.Y);
+        Ui.Move(f, s.cx + 30, s.cy - 30); // 45 degrees on the page, 3/4 of a half turn on the stair
+        Ui.Click(f, s.cx + 30, s.cy - 30);
+        Assert.Equal(3 * Math.PI / 4, s.angle0, 6);
+        Assert.Equal(Math.PI, s.angle1);
+        f.Close();
+    }
+
     [Theory]
     [InlineData(4, 595, 5)]
     [InlineData(5, 5, 5)]

@@ -171,8 +171,10 @@ public class SheetFileTests
                 string.Format("{0} {1},{2} {3}x{4} {5:0.###}", x.type, x.x0, x.y0, x.length, x.width, x.angle)));
     }
 
-    [Fact]
-    public void SaveThenOpenGivesBackSheetsWallsGlueWindowsAndShapes()
+    [Theory]
+    [InlineData("loadFile")]
+    [InlineData("loadFile1")]             // the streaming loader
+    public void SaveThenOpenGivesBackSheetsWallsGlueWindowsAndShapes(string loader)
     {
         XFloorPlan f = Ui.NewForm();
         Wall a = Ui.DrawCorner(f)[0];
@@ -186,12 +188,27 @@ public class SheetFileTests
         f.Close();
 
         XFloorPlan g = Ui.NewForm();
-        Ui.Call(g, "loadFile", path);
+        Ui.Call(g, loader, path);
         Ui.Call(g, "uploadSheet", Ui.Get<Sheet>(g, "cursheet"));
         Assert.Equal(saved, Ui.Get<Sheet[]>(g, "sheets").Select(Describe).ToArray());
         Assert.Matches(@"glue -1/0 (\d+)/1 windows 3/4@60x36; wall \1 300,100 300,250 w6 glue \d+/2 ", saved[0]);
         File.Delete(path);
         g.Close();
+    }
+
+    [Fact]
+    public void ASheetNameWithAnAmpersandIsSavedSoThatItOpensAgain()
+    {
+        string path = TempFile();
+        File.WriteAllText(path, "<XFloorPlan version=\"1\" width=\"600\" height=\"360\">\n<sheet name=\"Bed &amp; Bath\">\n</sheet>\n</XFloorPlan>\n");
+        XFloorPlan f = Ui.NewForm();
+        Ui.Call(f, "loadFile", path);
+        Ui.Call(f, "saveFile", path);
+        f.Close();
+        XmlDocument doc = new XmlDocument();
+        doc.Load(path);
+        Assert.Equal("Bed & Bath", ((XmlElement)doc.SelectSingleNode("/XFloorPlan/sheet")).GetAttribute("name"));
+        File.Delete(path);
     }
 
     // Bends a selected wall by dragging its middle handle 30 units off the wall.
@@ -213,8 +230,10 @@ public class SheetFileTests
         return string.Join(" ", w.bounds.Select(p => Math.Round(p.X, 3) + "," + Math.Round(p.Y, 3)));
     }
 
-    [Fact]
-    public void CurvedWallKeepsItsShapeAcrossASheetSwitchAndSaveAndOpen()
+    [Theory]
+    [InlineData("loadFile")]
+    [InlineData("loadFile1")]
+    public void CurvedWallKeepsItsShapeAcrossASheetSwitchAndSaveAndOpen(string loader)
     {
         XFloorPlan f = Ui.NewForm();
         string outline = Outline(CurvedWall(f));
@@ -227,7 +246,7 @@ public class SheetFileTests
         f.Close();
 
         XFloorPlan g = Ui.NewForm();
-        Ui.Call(g, "loadFile", path);
+        Ui.Call(g, loader, path);
         Assert.Equal(outline, Outline((Wall)Walls(g)[0]));
         SwitchTo(g, 1);
         Assert.Equal(outline, Outline((Wall)Walls(g)[0]));
@@ -235,8 +254,10 @@ public class SheetFileTests
         g.Close();
     }
 
-    [Fact]
-    public void StairsWithNoRailsKeepThemAcrossSaveAndOpen()
+    [Theory]
+    [InlineData("loadFile")]
+    [InlineData("loadFile1")]
+    public void StairsWithNoRailsKeepThemAcrossSaveAndOpen(string loader)
     {
         XFloorPlan f = Ui.NewForm();
         foreach (string item in new[] { "Straight Stair", "Spiral Stair" })
@@ -250,7 +271,7 @@ public class SheetFileTests
         f.Close();
 
         XFloorPlan g = Ui.NewForm();
-        Ui.Call(g, "loadFile", path);
+        Ui.Call(g, loader, path);
         Assert.Equal(new[] { false, false }, Ui.Get<ArrayList>(g, "shapes").Cast<Shape>().Select(x => x is Stair ? ((Stair)x).rails : ((CurvedStair)x).rails));
         File.Delete(path);
         g.Close();

@@ -67,6 +67,10 @@ public class WallTests
 
         Ui.Move(f, 310, 100);
         Ui.Click(f, 310, 100);
+        int paints = 0;
+        Ui.Get<PictureBox>(f, "planbox").Paint += (s, e) => paints++;
+        Ui.Move(f, 330, 100);             // along the wall and on a snapped angle: both guides shown
+        Assert.Equal(1, paints);
         Ui.Move(f, 330, 150);
         Ui.Click(f, 330, 150);
         Assert.Equal(new[] { 110.0, 100, 330, 150 }, new[] { w.x0, w.y0, w.x1, w.y1 });
