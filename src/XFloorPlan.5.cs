@@ -611,6 +611,7 @@ using System.Windows.Forms;
 						g.DrawLine( p9, (int) Math.Round(p1.X * zoom), (int) Math.Round(p1.Y * zoom),
 							(int) Math.Round((p1.X + 1000 * Math.Cos(snapangle)) * zoom),
 							(int) Math.Round((p1.Y - 1000 * Math.Sin(snapangle)) * zoom));
+						p9.Dispose();
 					}
 					String notes = "";
                     // The label shows the size while resizing and the angle in whole degrees while
@@ -808,6 +809,7 @@ using System.Windows.Forms;
 								(int)Math.Round(p2.X * zoom) - 6, (int)Math.Round(p2.Y * zoom) - 6, 12, 12);
 							g.DrawEllipse( pen, (int) Math.Round(p2.X * zoom) - 4,
 								(int) Math.Round(p2.Y * zoom) - 4, 8, 8);
+							ring.Dispose();
 						}
 						planbox.Refresh();
 						// gluemode is set only when there is a match; when there is none the last
@@ -821,5 +823,7 @@ using System.Windows.Forms;
 					}
 				}		// end glue mode
 			}
+			g.Dispose();
+			pen.Dispose();
 		}
     }

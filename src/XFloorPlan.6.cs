@@ -60,12 +60,15 @@ public partial class XFloorPlan : Form {
                     graphics.DrawCurve(pen,arc2);
                 }
                 planbox.Refresh();
+                graphics.Dispose();
+                pen.Dispose();
                 return;
             }else{
                 Graphics graphics = Graphics.FromImage(planbox.Image);
                 graphics.Clear(Color.White);
                 graphics.DrawImage(plan,new Point(0,0));
                 planbox.Refresh();
+                graphics.Dispose();
                 return;
             }
         }else if(shape != null){
@@ -116,12 +119,14 @@ public partial class XFloorPlan : Form {
                         graphics.DrawLine(pen2,(int)(x3-6),y3,(int)(x3+6),y3);
                     }
                     planbox.Refresh();
+                    pen2.Dispose();
                 }else{
                     graphics = Graphics.FromImage(planbox.Image);
                     graphics.Clear(Color.White);
                     graphics.DrawImage(plan,new Point(0,0));
                     planbox.Refresh();
                 }
+                graphics.Dispose();
             }else{
                 // During a drag, several guides can stack: along (cursor on the wall's own line),
                 // snapangle (45-degree snap from the fixed end), gluemode (wall2 endpoints or
@@ -364,12 +369,15 @@ public partial class XFloorPlan : Form {
                     // wall the same way.
                     gluemode = gluemode2;
                     planbox.Refresh();
+                    graphics.Dispose();
+                    pen.Dispose();
                 }else if(marks){
                     gluemode = 0;
                     Graphics graphics = Graphics.FromImage(planbox.Image);
                     graphics.Clear(Color.White);
                     graphics.DrawImage(plan,new Point(0,0));
                     planbox.Refresh();
+                    graphics.Dispose();
                 }
             }
             snapangle = -1.0;
@@ -426,15 +434,19 @@ public partial class XFloorPlan : Form {
                         graphics.DrawEllipse(pen2,cx-6,cy-6,12,12);
                         graphics.DrawEllipse(pen2,cx-5,cy-5,10,10);
                     }
+                    pen2.Dispose();
                 }
                 marks = true;
                 graphics.DrawLine(pen,(int)px,(int)py,(int)(px+Math.Cos(snapangle)*plan.Width),(int)(py-Math.Sin(snapangle)*plan.Width));
                 planbox.Refresh();
+                graphics.Dispose();
+                pen.Dispose();
             }else if(marks && gluemode == 0){
                 Graphics graphics = Graphics.FromImage(planbox.Image);
                 graphics.Clear(Color.White);
                 graphics.DrawImage(plan,new Point(0,0));
                 planbox.Refresh();
+                graphics.Dispose();
             }
         }
     }
