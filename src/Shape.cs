@@ -96,7 +96,7 @@ class Shape
 	}
 
 	// Calculate Center point of a Rectangular shape
-	public void getCenterPoint()
+	public void calcCenterPoint()
 	{
 		if (!reverse) {
 			cx = x0 + length/2 * Math.Cos(angle) + width/2 * Math.Cos(angle + Math.PI/2);
@@ -144,7 +144,7 @@ class Shape
 			CurvedStair s = (CurvedStair)this;
 
 			// Calculate Center Point
-			getCenterPoint();
+			calcCenterPoint();
 
 			// Border of Stair
 			double a = length / 2;
@@ -292,7 +292,7 @@ class CurvedStair : Shape
 	public PointD[] getPolygon()
 	{
 		// Calculate Center Point
-		getCenterPoint();
+		calcCenterPoint();
 
 		// Border of Stair
 		double a = stepwidth;
@@ -376,7 +376,7 @@ class CurvedStair : Shape
 	public override void paint(Graphics g, double zoom)
 	{
 		// Calculate Center Point
-		getCenterPoint();
+		calcCenterPoint();
 
 		// Border of Stair
 		double a = length / 2;

@@ -36,8 +36,8 @@ class Sheet {
 	public Intersect[] intersects = null;
 	public Intersect isect = null;
 
-	public Sheet(string name1) {
-		this.name = name1;
+	public Sheet(string name) {
+		this.name = name;
 		shapes = new ArrayList();
 		walls = new ArrayList();
 		points = new ArrayList();

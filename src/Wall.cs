@@ -109,7 +109,7 @@ internal class Wall
     /// <summary>
     /// This copy keeps this wall's index and endpoints and is recalculated at once.
     /// </summary>
-    public Wall clone2()
+    public Wall cloneKeepingIndex()
     {
         Wall copy = new Wall();
         copy.angle = angle;

@@ -165,7 +165,7 @@ public partial class XFloorPlan : Form {
     }
   }
 
-  private void loadFile1(string path) {
+  private void loadFileStreaming(string path) {
     // Load xml document
 
     try {
@@ -511,7 +511,7 @@ public partial class XFloorPlan : Form {
       }
 
 			// Display wall length indicator
-      if (is_wallength) {
+      if (is_walllength) {
       	PointD midpoint = wall1.midpoint;
         g.DrawString(sizeToString(wall1.length),font8,b_black,
 					(float)(midpoint.X*zoom-20),(float)(midpoint.Y*zoom-18));
@@ -656,7 +656,7 @@ public partial class XFloorPlan : Form {
   /// The order argument chooses which slot a picked shape fills: 1 makes it the edited shape, 2 and
   /// 3 only mark it in red or orange.
   /// </summary>
-  private void showMenu1(ArrayList list1,int order) {
+  private void showShapePickMenu(ArrayList list1,int order) {
     ContextMenuStrip menu = new ContextMenuStrip();
     ToolStripMenuItem[] items = new ToolStripMenuItem[list1.Count];
     for (int i=0;i<items.Length;i++) {
@@ -700,7 +700,7 @@ public partial class XFloorPlan : Form {
     menu.Show(p1);
   }
 
-  private void showMenu2(int x2,int y2) {
+  private void showPasteMenu(int x2,int y2) {
     ContextMenuStrip menu = new ContextMenuStrip();
     ToolStripMenuItem paste_wall = new ToolStripMenuItem("Paste wall");
     ToolStripMenuItem paste_shape = new ToolStripMenuItem("Paste shape");

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 public partial class XFloorPlan : Form
 {
-    private sealed partial class k
+    private sealed class EditMenu
     {
         public ToolStripMenuItem paste_wall;
         public ToolStripMenuItem paste_shape;
@@ -29,7 +29,7 @@ public partial class XFloorPlan : Form
         public TextBox stepbox;
         public ComboBox numbox;
         public CheckBox cb_midpoint;
-        public Label l1;
+        public Label initlabel;
         public TextBox initbox;
         public XFloorPlan plan;
 
@@ -51,13 +51,13 @@ public partial class XFloorPlan : Form
             // choice only to centred rows.
             if (origin.Equals("Point 0") || origin.Equals("Point 1"))
             {
-                l1.Enabled = true;
+                initlabel.Enabled = true;
                 initbox.Enabled = true;
                 cb_midpoint.Enabled = false;
             }
             else
             {
-                l1.Enabled = false;
+                initlabel.Enabled = false;
                 initbox.Enabled = false;
                 cb_midpoint.Enabled = true;
             }
@@ -270,9 +270,9 @@ public partial class XFloorPlan : Form
 
     private sealed class OptionsMenu
     {
-        public ToolStripMenuItem m1_anglesnap;
-        public ToolStripMenuItem m1_wallsnap;
-        public ToolStripMenuItem m1_walllength;
+        public ToolStripMenuItem m5_anglesnap;
+        public ToolStripMenuItem m5_wallsnap;
+        public ToolStripMenuItem m5_walllength;
         public EventHandler shapepaste;
         public EventHandler wallpaste;
         public EventHandler windowpaste;
@@ -280,17 +280,17 @@ public partial class XFloorPlan : Form
 
         public void AngleSnapChanged(object sender, EventArgs e)
         {
-            plan.is_anglesnap = m1_anglesnap.Checked;
+            plan.is_anglesnap = m5_anglesnap.Checked;
         }
 
         public void WallSnapChanged(object sender, EventArgs e)
         {
-            plan.is_wallsnap = m1_wallsnap.Checked;
+            plan.is_wallsnap = m5_wallsnap.Checked;
         }
 
         public void WallLengthChanged(object sender, EventArgs e)
         {
-            plan.is_wallength = m1_walllength.Checked;
+            plan.is_walllength = m5_walllength.Checked;
             plan.redrawer.Invoke(plan, null);
         }
 

@@ -38,8 +38,8 @@ public partial class XFloorPlan : Form {
                 if(Math.Abs(wall2.angle - a) < 0.1 && Math.Abs(a1-b) < 0.1)
                     gluemode = 1;
             }else if(wall2.curved){
-                double distsq = Math.Sqrt((wall2.radx-x)*(wall2.radx-x)+(wall2.rady-y)*(wall2.rady-y));
-                if(pointInCurve(new PointD(x,y),wall2) && Math.Abs(distsq - wall2.rad)<wall2.width*0.7)
+                double dist = Math.Sqrt((wall2.radx-x)*(wall2.radx-x)+(wall2.rady-y)*(wall2.rady-y));
+                if(pointInCurve(new PointD(x,y),wall2) && Math.Abs(dist - wall2.rad)<wall2.width*0.7)
                     gluemode = 1;
             }
             if(gluemode==1){
@@ -223,7 +223,7 @@ public partial class XFloorPlan : Form {
                                     snapangle = snapangle - 2.0*Math.PI;
                             }
                     }
-                    sbp3.Text = "";
+                    sbp_info.Text = "";
                     if(snapangle >= 0){
 
                         int x1 = (int)(hx*zoom);
@@ -320,7 +320,7 @@ public partial class XFloorPlan : Form {
                             double ga2 = getAngle(wall2.x0,wall2.y0,x,y);
                             if(Math.Abs(ga2 - wall2.angle)<0.05)
                                 gluemode2 = 3;
-                            sbp3.Text = (int)(ga2*180.0/Math.PI)+" "+(int)(wall2.angle*180.0/Math.PI);
+                            sbp_info.Text = (int)(ga2*180.0/Math.PI)+" "+(int)(wall2.angle*180.0/Math.PI);
                             ga2 = ga2 + Math.PI;
                             if(ga2 > 2.0*Math.PI)
                                 ga2 = ga2 - 2.0*Math.PI;
@@ -738,11 +738,11 @@ public partial class XFloorPlan : Form {
                     paste_wall.Enabled = true;
             };
             paste_wall.Click += delegate{
-                loadWall(copywall);
+                pasteWall(copywall);
             };
             paste_shape.Click += delegate{
                 if(copyshape != null)
-                    loadShape(copyshape);
+                    pasteShape(copyshape);
             };
         }
         popupstrip.Show(planbox,x2,y2);

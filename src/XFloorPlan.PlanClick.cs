@@ -28,7 +28,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 			gluemode=-1;wall2=null;shape2=null;planbox.Cursor=Cursors.Arrow;
 			// start corner glue
 			if ((shape.rigid && curpoint == 0) || curpoint == 1 || curpoint == 2 || curpoint == 3) {
-				sbp1.Text="Select the first shape or wall";
+				sbp_hint.Text="Select the first shape or wall";
 				cornerglue=1;
 			}
 			redrawer(this,null);
@@ -375,7 +375,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 				if (wall2!=null && wall2==oldwall && gluemode>0 && element.IndexOf("Wall")>=0 && is_wallsnap) {
 				// first wall point is snapped
 					if (points.Count==0) {
-						sbp1.Text="Select the second point of the wall";
+						sbp_hint.Text="Select the second point of the wall";
 						double px=-1,py=-1;
 						if (gluemode==1) { px=wall2.x0;py=wall2.y0; }
 						else if (gluemode==2) { px=wall2.x1;py=wall2.y1; }
@@ -411,10 +411,10 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 				// creating walls
 				if (element.IndexOf("Wall")>=0) {
 					if (points.Count==0 && wall2==null) {
-						sbp1.Text="Select the second point of the wall";
+						sbp_hint.Text="Select the second point of the wall";
 						points.Add(new PointD(x,y)); // save start point
 					} else if (points.Count==1) {
-						sbp1.Text="";
+						sbp_hint.Text="";
 						PointD p=(PointD)points[0];
 						Wall w=new Wall();
 						if (curgluemode>0 && is_wallsnap) {
@@ -505,7 +505,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 						loadProperties(w);
 						walls.Add(w);
 						wall=w;
-						sbp1.Text="Select the first point of the wall";
+						sbp_hint.Text="Select the first point of the wall";
 						points.Clear(); // delete start and end points
 						curgluemode=0;gluewall=null;wall2=null; // the kept start glue and snap target are used
 					};

@@ -79,58 +79,58 @@ public partial class XFloorPlan: Form {
 
         pb_apply.Click += (a, b) => {
 
-            double d, e, f, g, glue;
+            double startx, starty, length, width, angle;
 
             // wall property bar
             if (wall != null) {
-                d = parseSize(pbt_startx.Text);
-                e = parseSize(pbt_starty.Text);
-                f = parseSize(pbt_length.Text);
-                g = parseSize(pbt_width.Text);
-                glue = -1;
-                if (!Double.TryParse(pbt_angle.Text, out glue)) {
+                startx = parseSize(pbt_startx.Text);
+                starty = parseSize(pbt_starty.Text);
+                length = parseSize(pbt_length.Text);
+                width = parseSize(pbt_width.Text);
+                angle = -1;
+                if (!Double.TryParse(pbt_angle.Text, out angle)) {
                     MessageBox.Show("Invalid angle!", "Error");
                     // Every rejected field is reset from the stored value, and the handler returns
                     // before any assignment. A failed Apply therefore changes nothing on the item.
                     pbt_angle.Text = (int) Math.Round(wall.angle * 180 / Math.PI) + "";
                     return;
                 }
-                if (d < 0 || d > pagesize.Width) {
+                if (startx < 0 || startx > pagesize.Width) {
                     MessageBox.Show("Invalid X coordinate of starting point!", "Error");
                     pbt_startx.Text = sizeToString(wall.x0);
                     return;
                 }
-                if (e < 0 || e > pagesize.Height) {
+                if (starty < 0 || starty > pagesize.Height) {
                     MessageBox.Show("Invalid Y coordinate of starting point!", "Error");
                     pbt_starty.Text = sizeToString(wall.y0);
                     return;
                 }
-                if (f < 0) {
+                if (length < 0) {
                     MessageBox.Show("Invalid length!", "Error");
                     pbt_length.Text = sizeToString(wall.length);
                     return;
                 }
                 // Wall width is limited to 3–48 in the units parseSize returns. Start coordinates
                 // must lie within the page, and length only has to be non-negative.
-                if (g < 3 || g > 48) {
+                if (width < 3 || width > 48) {
                     MessageBox.Show("Invalid width!", "Error");
                     pbt_width.Text = sizeToString(wall.width);
                     return;
                 }
-                while (glue < 0) glue += 360;
-                while (glue > 360) glue -= 360;
-                glue = glue * Math.PI / 180;
+                while (angle < 0) angle += 360;
+                while (angle > 360) angle -= 360;
+                angle = angle * Math.PI / 180;
 
-                wall.x0 = d;
-                wall.y0 = e;
-                wall.length = f;
-                wall.width = g;
-                wall.angle = glue;
+                wall.x0 = startx;
+                wall.y0 = starty;
+                wall.length = length;
+                wall.width = width;
+                wall.angle = angle;
                 // The end point is derived from start, length and angle. Y is subtracted because
                 // screen Y grows downward while the angle is measured counter-clockwise. For
                 // example, length 100 at 90° puts the end 100 units above the start.
-                wall.x1 = d + f * Math.Cos(glue);
-                wall.y1 = e - f * Math.Sin(glue);
+                wall.x1 = startx + length * Math.Cos(angle);
+                wall.y1 = starty - length * Math.Sin(angle);
                 wall.recalc();
                 wall.pullGlued();
                 loadProperties(wall);
@@ -141,10 +141,10 @@ public partial class XFloorPlan: Form {
 
             // window property bar
             } else if (window != null) {
-                double d2 = parseSize(pbt_startx.Text);
-                double e2 = -1;
-                double f2 = parseSize(pbt_width.Text);
-                int f3 = -1;
+                double position = parseSize(pbt_startx.Text);
+                double panesize = -1;
+                double size = parseSize(pbt_width.Text);
+                int panes = -1;
                 string kind = "";
                 if (window.type == Window.WINDOW) kind = "window";
                 else if (window.type == Window.OPENING) kind = "opening";
@@ -153,7 +153,7 @@ public partial class XFloorPlan: Form {
                 // would leave kind as "", and Substring(0, 1) would throw.
                 string kindTitle = kind.Substring(0, 1).ToUpper() + kind.Substring(1);
                 if (window.type == Window.WINDOW && (
-                    !Int32.TryParse(pbt_length.Text, out f3) || f3 < 1 || f3 > 3)) {
+                    !Int32.TryParse(pbt_length.Text, out panes) || panes < 1 || panes > 3)) {
                     MessageBox.Show("The number of panes must be 1, 2 or 3", "Error");
                     pbt_length.Text = window.panes + "";
                     return;
@@ -161,28 +161,28 @@ public partial class XFloorPlan: Form {
                 // The position is the centre along the host wall, checked with the narrower of the
                 // old and new widths. The next check also makes sure the full new width, centre ±
                 // width/2, stays inside the wall's length.
-                if (d2 < 0 || d2 > window.wall.length - Math.Min(window.Width, f2) / 2) {
+                if (position < 0 || position > window.wall.length - Math.Min(window.Width, size) / 2) {
                     MessageBox.Show("Illegal " + kind + " position!", "Error");
                     pbt_startx.Text = sizeToString(window.X);
                     return;
                 }
-                if (f2 < 0) {
+                if (size < 0) {
                     MessageBox.Show("Illegal " + kind + " size!", "Error");
                     pbt_width.Text = sizeToString(window.Width);
                     return;
                 }
-                if (d2 - f2 / 2 < 0 || d2 + f2 / 2 > window.wall.length) {
+                if (position - size / 2 < 0 || position + size / 2 > window.wall.length) {
                     MessageBox.Show(kindTitle + " dimensions exceed wall length!", "Error");
                     pbt_width.Text = sizeToString(window.Width);
                     return;
                 }
                 string pane = pbt_angle.Text.Replace(" ", "");
-                sbp3.Text = pane;
+                sbp_info.Text = pane;
                 // For a window, a middle-pane value containing % is stored as a percentage from 0
                 // to 100. Without % it is read as a size.
                 if (window.type == Window.WINDOW && pane.IndexOf("%") >= 0) {
                     pane = pane.Replace("%", "");
-                    if (!Double.TryParse(pane, out e2) || e2 < 0 || e2 > 100) {
+                    if (!Double.TryParse(pane, out panesize) || panesize < 0 || panesize > 100) {
                         MessageBox.Show("Size of middle pane must be between 0% and 100%",
                             "Error");
                         pbt_angle.Text = window.percent ? window.panewidth + " %" :
@@ -190,76 +190,76 @@ public partial class XFloorPlan: Form {
                         return;
                     }
                     window.percent = true;
-                    window.panewidth = e2;
+                    window.panewidth = panesize;
                 } else if (window.type == Window.WINDOW) {
                     // A middle-pane size must not exceed the window's width.
-                    e2 = parseSize(pane);
-                    if (e2 < 0 || e2 > f2) {
+                    panesize = parseSize(pane);
+                    if (panesize < 0 || panesize > size) {
                         MessageBox.Show("Middle pane size is illegal!", "Error");
                         pbt_angle.Text = window.percent ? window.panewidth + " %" :
                             sizeToString(window.panewidth);
                         return;
                     }
                     window.percent = false;
-                    window.panewidth = e2;
+                    window.panewidth = panesize;
                 }
                 if (window.type == Window.DOOR) {
-                    double g2;
-                    if (!Double.TryParse(pbt_angle.Text, out g2) || g2 < 0 || g2 > 90) {
+                    double doorangle;
+                    if (!Double.TryParse(pbt_angle.Text, out doorangle) || doorangle < 0 || doorangle > 90) {
                         MessageBox.Show("Door angle must be between 0 degrees and 90 degrees!",
                             "Error");
                         pbt_angle.Text = ((int) Math.Round(window.angle * 180 / Math.PI)) + "";
                         return;
                     }
-                    window.angle = g2 * Math.PI / 180;
+                    window.angle = doorangle * Math.PI / 180;
                     // For a door the pivot combo index (0 = none, 1, 2) is stored as its mode.
                     window.mode = pb_box.SelectedIndex;
                 }
-                // f3 stays -1 unless the item is a window, so doors and openings always get panes
+                // panes stays -1 unless the item is a window, so doors and openings always get panes
                 // = -1.
-                window.panes = f3;
-                window.X = d2;
-                window.Width = f2;
+                window.panes = panes;
+                window.X = position;
+                window.Width = size;
                 loadProperties(window);
                 redrawer(this, null);
 
             // shape property bar
             } else if (shape != null) {
-                d = parseSize(pbt_startx.Text);
-                if (d < 0 || d > pagesize.Width) {
+                startx = parseSize(pbt_startx.Text);
+                if (startx < 0 || startx > pagesize.Width) {
                     MessageBox.Show("Invalid X coordinate of starting point!", "Error");
                     pbt_startx.Text = sizeToString(shape.x0);
                     return;
                 }
-                e = parseSize(pbt_starty.Text);
-                if (e < 0 || e > pagesize.Height) {
+                starty = parseSize(pbt_starty.Text);
+                if (starty < 0 || starty > pagesize.Height) {
                     MessageBox.Show("Invalid Y coordinate of starting point!", "Error");
                     pbt_starty.Text = sizeToString(shape.y0);
                     return;
                 }
-                glue = -1;
-                f = parseSize(pbt_length.Text);
-                if (f < 0) {
+                angle = -1;
+                length = parseSize(pbt_length.Text);
+                if (length < 0) {
                     MessageBox.Show("Invalid length!", "Error");
                     pbt_length.Text = sizeToString(shape.length);
                     return;
                 }
-                g = parseSize(pbt_width.Text);
-                if (g < 0) {
+                width = parseSize(pbt_width.Text);
+                if (width < 0) {
                     MessageBox.Show("Invalid width!", "Error");
                     pbt_width.Text = sizeToString(shape.width);
                     return;
                 }
-                if (!Double.TryParse(pbt_angle.Text, out glue)) {
+                if (!Double.TryParse(pbt_angle.Text, out angle)) {
                     MessageBox.Show("Invalid angle!", "Error");
                     // This shows the angle in degrees, cut to two decimals.
                     pbt_angle.Text = ((int) (100 * shape.angle * 180 / Math.PI) / 100.0) + "";
                     return;
                 }
                 // Unlike walls, shapes are normalised after the conversion to radians, into 0..2π.
-                glue = glue * Math.PI / 180;
-                while (glue > 2 * Math.PI) glue -= 2 * Math.PI;
-                while (glue < 0) glue += 2 * Math.PI;
+                angle = angle * Math.PI / 180;
+                while (angle > 2 * Math.PI) angle -= 2 * Math.PI;
+                while (angle < 0) angle += 2 * Math.PI;
 
                 double stepsize = parseSize(pbt_endx.Text);
                 if (shape.shapetype == Shape.Stair && (stepsize < 4 || stepsize > 30)) {
@@ -283,11 +283,11 @@ public partial class XFloorPlan: Form {
                         return;
                     }
                 }
-                shape.x0 = d;
-                shape.y0 = e;
-                shape.length = f;
-                shape.width = g;
-                shape.angle = glue;
+                shape.x0 = startx;
+                shape.y0 = starty;
+                shape.length = length;
+                shape.width = width;
+                shape.angle = angle;
 
                 if (shape.shapetype == Shape.Stair) {
                     Stair stair = (Stair) shape;
@@ -334,7 +334,7 @@ public partial class XFloorPlan: Form {
 
             // recompute radx,rady,rad
             if (wall.curved) {
-                sbp3.Text = wall.curve + "";
+                sbp_info.Text = wall.curve + "";
                 // Sagitta-to-radius relation for a circular arc: with chord length L and bulge c,
                 // r = (4c² + L²) / (8|c|). For example, L = 120 and c = 30 gives (3600 + 14400) /
                 // 240 = 75.
@@ -488,9 +488,9 @@ public partial class XFloorPlan: Form {
 
         ToolStripMenuItem m2_zoom = new ToolStripMenuItem("Zoom");
 
-        ToolStripMenuItem m1_anglesnap = new ToolStripMenuItem("Snap to angles");
-        ToolStripMenuItem m1_wallsnap = new ToolStripMenuItem("Snap to walls");
-        ToolStripMenuItem m1_walllength = new ToolStripMenuItem("Display wall length");
+        ToolStripMenuItem m5_anglesnap = new ToolStripMenuItem("Snap to angles");
+        ToolStripMenuItem m5_wallsnap = new ToolStripMenuItem("Snap to walls");
+        ToolStripMenuItem m5_walllength = new ToolStripMenuItem("Display wall length");
 
         ToolStripMenuItem m6_contents = new ToolStripMenuItem("Contents");
         ToolStripMenuItem m6_about = new ToolStripMenuItem("About");
@@ -525,16 +525,16 @@ public partial class XFloorPlan: Form {
         m6.DropDownItems.Add(m6_contents);
         m6.DropDownItems.Add(m6_about);
 
-        m5.DropDownItems.Add(m1_anglesnap);
-        m5.DropDownItems.Add(m1_wallsnap);
-        m5.DropDownItems.Add(m1_walllength);
+        m5.DropDownItems.Add(m5_anglesnap);
+        m5.DropDownItems.Add(m5_wallsnap);
+        m5.DropDownItems.Add(m5_walllength);
 
-        m1_anglesnap.CheckOnClick = true;
-        m1_anglesnap.Checked = is_anglesnap;
-        m1_wallsnap.CheckOnClick = true;
-        m1_wallsnap.Checked = is_wallsnap;
-        m1_walllength.CheckOnClick = true;
-        m1_walllength.Checked = is_wallength;
+        m5_anglesnap.CheckOnClick = true;
+        m5_anglesnap.Checked = is_anglesnap;
+        m5_wallsnap.CheckOnClick = true;
+        m5_wallsnap.Checked = is_wallsnap;
+        m5_walllength.CheckOnClick = true;
+        m5_walllength.Checked = is_walllength;
 
         m0_new.Image = img_new;
         m0_new.ImageScaling = ToolStripItemImageScaling.None;
@@ -682,8 +682,8 @@ public partial class XFloorPlan: Form {
                 redrawer(this, null);
             }
         };
-        EventHandler shapepaste = (a, b) => loadShape(copyshape);
-        EventHandler wallpaste = (a, b) => loadWall(copywall);
+        EventHandler shapepaste = (a, b) => pasteShape(copyshape);
+        EventHandler wallpaste = (a, b) => pasteWall(copywall);
         EventHandler windowpaste = (a, b) => {
             double x1 = (planbox.AutoScrollOffset.X + planpanel.Width / 4) / zoom;
             double y1 = (planbox.AutoScrollOffset.Y + planpanel.Height / 4) / zoom;
@@ -698,20 +698,20 @@ public partial class XFloorPlan: Form {
                 redrawer(this, null);
             }
         };
-        OptionsMenu options = new OptionsMenu { m1_anglesnap = m1_anglesnap, m1_wallsnap = m1_wallsnap,
-            m1_walllength = m1_walllength, shapepaste = shapepaste, wallpaste = wallpaste,
+        OptionsMenu options = new OptionsMenu { m5_anglesnap = m5_anglesnap, m5_wallsnap = m5_wallsnap,
+            m5_walllength = m5_walllength, shapepaste = shapepaste, wallpaste = wallpaste,
             windowpaste = windowpaste, plan = this };
-        m1_anglesnap.Click += options.AngleSnapChanged;
-        m1_wallsnap.Click += options.WallSnapChanged;
-        m1_walllength.Click += options.WallLengthChanged;
+        m5_anglesnap.Click += options.AngleSnapChanged;
+        m5_wallsnap.Click += options.WallSnapChanged;
+        m5_walllength.Click += options.WallLengthChanged;
         m1_paste.Click += options.Paste;
         m1_shape.Click += shapepaste;
         m1_wall.Click += wallpaste;
         m1_window.Click += windowpaste;
-        m1.DropDownOpening += new k { paste_wall = m1_wall, paste_shape = m1_shape, plan = this }.EditMenuOpening;
+        m1.DropDownOpening += new EditMenu { paste_wall = m1_wall, paste_shape = m1_shape, plan = this }.EditMenuOpening;
     }
 
-    private void loadShape(Shape sh) {
+    private void pasteShape(Shape sh) {
         // A pasted item is placed a quarter of the visible panel in from the scroll position,
         // converted from screen to plan units by dividing by zoom.
         double x1 = (-planpanel.AutoScrollPosition.X + planpanel.Width / 4) / zoom;
@@ -729,7 +729,7 @@ public partial class XFloorPlan: Form {
         }
     }
 
-    private void loadWall(Wall w) {
+    private void pasteWall(Wall w) {
         double x1 = (-planpanel.AutoScrollPosition.X + planpanel.Width / 4) / zoom;
         double y1 = (-planpanel.AutoScrollPosition.Y + planpanel.Height / 4) / zoom;
         if (w!=null) {

@@ -400,10 +400,10 @@ public partial class XFloorPlan : Form
 			addwindowsframe.Controls.Add(cb_midpoint);
 			cb_midpoint.Checked = true;
 			
-			Label l1 = new Label();
-			l1.Text = "Initial Step:";
-			l1.SetBounds(5, 125, 100, 20);
-			addwindowsframe.Controls.Add(l1);
+			Label initlabel = new Label();
+			initlabel.Text = "Initial Step:";
+			initlabel.SetBounds(5, 125, 100, 20);
+			addwindowsframe.Controls.Add(initlabel);
 			
 			TextBox initbox = new TextBox();
 			initbox.SetBounds(105, 125, 50, 20);
@@ -423,7 +423,7 @@ public partial class XFloorPlan : Form
 			
 			WindowRowDialog rowdialog = new WindowRowDialog { dialog = addwindowsframe, typebox = typebox,
 				widthbox = widthbox, orbox = orbox, stepbox = stepbox, numbox = numbox,
-				cb_midpoint = cb_midpoint, l1 = l1, initbox = initbox, plan = this };
+				cb_midpoint = cb_midpoint, initlabel = initlabel, initbox = initbox, plan = this };
 			typebox.SelectedIndexChanged += rowdialog.TypeChanged;
 			typebox.SelectedIndexChanged += delegate(object a, EventArgs b)
 			{
@@ -509,7 +509,7 @@ public partial class XFloorPlan : Form
 				
 				if(shape2 != null || wall2 != null)
 				{
-					sbp1.Text = "Select the second shape or wall";
+					sbp_hint.Text = "Select the second shape or wall";
 					redrawer.Invoke(this, null);
 				}
 			}
@@ -614,7 +614,7 @@ public partial class XFloorPlan : Form
 			for(int i=0; i<pts.Count; i++) intersects[i] = (Intersect)pts[i];
 		}
 		
-		sbp1.Text = "";
+		sbp_hint.Text = "";
 		redrawer.Invoke(this, null);
 	}
 	
@@ -642,7 +642,7 @@ public partial class XFloorPlan : Form
 			for(int i=0; i<pts.Count; i++) intersects[i] = (Intersect)pts[i];
 		}
 		
-		sbp1.Text = "";
+		sbp_hint.Text = "";
 		redrawer.Invoke(this, null);
 	}
 	
@@ -671,7 +671,7 @@ public partial class XFloorPlan : Form
 			}
 		}
 		
-		sbp1.Text = "";
+		sbp_hint.Text = "";
 		redrawer.Invoke(this, null);
 	}
 	

@@ -10,7 +10,7 @@ using System.Windows.Forms;
 		/// it only highlights the grab point under the cursor; during a drag it picks one snap mode
 		/// (corner, wall side, free resize or rotate, nearby shape) and redraws the preview over a
 		/// fresh copy of plan. The caller owns these fields; this method reads them and updates
-		/// curpoint, isect, rectangle, gluemode, memint and snapangle.
+		/// curpoint, isect, rectangle, gluemode, lastnearest and snapangle.
 		/// </summary>
 		private void shapeMouseMove(int x1, int y1, Shape s) {
 			Graphics g = Graphics.FromImage( planbox.Image);
@@ -97,7 +97,7 @@ using System.Windows.Forms;
 				// Corner glue, step 1: the first intersection within 10 screen pixels is stored in
 				// isect and both its wall directions are shown as long dashed guides.
 				if (intersects != null && cornerglue == 1) {
-					sbp3.Text = "";
+					sbp_info.Text = "";
 					for (j = 0; j < intersects.Length; j++) {
 						Intersect i = (Intersect) intersects[j];
 						d = (double) Math.Sqrt((x1 - i.X) * (x1 - i.X) + (y1 - i.Y) * (y1 - i.Y));
@@ -463,7 +463,7 @@ using System.Windows.Forms;
 					g.Clear( Color.White);
 					g.DrawImage( plan, new Point( 0, 0));
 				}
-				sbp3.Text = ((int) rectangle.X).ToString() + "," + ((int) rectangle.Y).ToString();
+				sbp_info.Text = ((int) rectangle.X).ToString() + "," + ((int) rectangle.Y).ToString();
 				planbox.Refresh();
 			}
 			else if (pointd != null && shape2 == null && wall2 == null) {
@@ -695,7 +695,7 @@ using System.Windows.Forms;
 					}
 					// The preview is redrawn only when the nearest intersection changes, which
 					// saves redrawing on every small move.
-					if (memint != nearest) {
+					if (lastnearest != nearest) {
 						g.Clear( Color.White);
 						g.DrawImage( plan, new Point( 0, 0));
                         double sideAngle = rectangle.angle + Math.PI / 2;
@@ -717,7 +717,7 @@ using System.Windows.Forms;
 						g.DrawPolygon( pen, sp);		// insert
 						planbox.Refresh();
 					}
-					memint = nearest;
+					lastnearest = nearest;
 				}
 				else {		// full glue mode, tricky
 					int glue = 0;

@@ -14,7 +14,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form {
         p.Width = 2;
 
         CurvedStair cs = (CurvedStair)shape;
-        cs.getCenterPoint();
+        cs.calcCenterPoint();
         double mouse_radius = Math.Sqrt(((double)(x1 - cs.cx) * (double)(x1 - cs.cx)) + ((double)(y1 - cs.cy) * (double)(y1 - cs.cy)));
         // Angle of the cursor measured relative to the stair's own rotation, so the handle math
         // below works in the unrotated frame. A negative difference is turned into the same
@@ -112,30 +112,30 @@ public partial class XFloorPlan : System.Windows.Forms.Form {
         // Redrawing the cached plan erases the previous preview outline.
         g.Clear(Color.White);
         g.DrawImage(plan, new Point(0, 0));
-        Point[] sds3 = new Point[list.Count];
+        Point[] outline = new Point[list.Count];
         for (int i2=0; i2 < list.Count; i2++) {
             PointD t2 = (PointD) list[i2];
-            sds3[i2] = new Point((int)Math.Round(t2.X * zoom), (int)Math.Round(t2.Y * zoom));
+            outline[i2] = new Point((int)Math.Round(t2.X * zoom), (int)Math.Round(t2.Y * zoom));
         }
-        g.DrawPolygon(p, sds3);
+        g.DrawPolygon(p, outline);
         p.Dispose();
 
-        String sds5 = "";
+        String label = "";
 
         if (curpoint == 9) {
-            sds5 = sizeToString(radius);
+            label = sizeToString(radius);
         } else {
             // Step count is the mid-line radius times the swept angle, divided by step size. For
             // example, a=100, b=60, width 20 and a 90° sweep give 70·1.571≈110; with step size 11
             // that is 10 steps.
-            sds5 = "" + ((int)(Math.Round(((a + b) / 2.0d - radius / 2) * (end_angle - begin_angle) / cs.stepsize))) + " steps";
+            label = "" + ((int)(Math.Round(((a + b) / 2.0d - radius / 2) * (end_angle - begin_angle) / cs.stepsize))) + " steps";
         }
 
-        int lblWidth = (int)g.MeasureString(sds5, this.f_10).Width + 5;
+        int lblWidth = (int)g.MeasureString(label, this.f_10).Width + 5;
 
         g.FillRectangle(this.b_white, (int)(x1 * zoom) + 5, (int)(y1 * zoom) - 20, lblWidth, 16);
         g.DrawRectangle(this.p_black, (int)(x1 * zoom) + 5, (int)(y1 * zoom) - 20, lblWidth, 16);
-        g.DrawString(sds5, this.f_10, this.b_black, (float)(x1 * zoom) + 5, (float)(y1 * zoom) - 20);
+        g.DrawString(label, this.f_10, this.b_black, (float)(x1 * zoom) + 5, (float)(y1 * zoom) - 20);
 
         // Angles are stored in the stair's own mirrored form when it is reversed.
         if (!cs.reverse) {
@@ -146,7 +146,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form {
             curvedstair.angle0 = 2 * Math.PI - end_angle;
         }
 
-        sbp3.Text = "" + (int)(curvedstair.angle0 * 180 / Math.PI) + "," + (int)(curvedstair.angle1 * 180 / Math.PI);
+        sbp_info.Text = "" + (int)(curvedstair.angle0 * 180 / Math.PI) + "," + (int)(curvedstair.angle1 * 180 / Math.PI);
 
         curvedstair.stepwidth = radius;
 

@@ -10,7 +10,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form {
     /*******************************************************************
      * This function adds the event handler that will redraw our UI.
      */
-    private void redraw() {
+    private void loadRedrawer() {
 	// Used for house object.
 	Brush b_black = new SolidBrush(Color.Black);
 	b_green = new SolidBrush(Color.LightGreen);

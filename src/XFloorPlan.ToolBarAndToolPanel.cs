@@ -422,7 +422,7 @@ private void loadToolPanel()
           element = pbt_width.Text + " " + tp_items.SelectedItem + " Wall";
         };
       }
-      sbp1.Text = "Select the first point of the wall.";
+      sbp_hint.Text = "Select the first point of the wall.";
       element = pbt_width.Text + " " + tp_items.SelectedItem + " Wall";
       // The menu is placed beside the chosen row, assuming about 18 pixels per list item.
       cms.Show(tp_items,10,tp_items.SelectedIndex*18);
@@ -467,7 +467,7 @@ private void loadToolPanel()
         }
       }
       cms.Show(tp_items,10,tp_items.SelectedIndex*18);
-      sbp1.Text = "Select a wall.";
+      sbp_hint.Text = "Select a wall.";
 
       if ( !(pb_mode.Equals("window") || pb_mode.Equals("opening") || pb_mode.Equals("door")) )
       { if (item.IndexOf("Window") >= 0) pb_mode = "window";

@@ -72,9 +72,9 @@ public partial class XFloorPlan : Form
     private ListBox tp_items;
 
     private StatusBar statusbar;
-    private StatusBarPanel sbp1;
-    private StatusBarPanel sbp2;
-    private StatusBarPanel sbp3;
+    private StatusBarPanel sbp_hint;
+    private StatusBarPanel sbp_position;
+    private StatusBarPanel sbp_info;
     
     // plan panel
     private Panel planpanel;
@@ -109,7 +109,7 @@ public partial class XFloorPlan : Form
     
     private bool is_anglesnap;
     private bool is_wallsnap;
-    private bool is_wallength;
+    private bool is_walllength;
     private bool newsettings = false;
     
     private bool shift_key = false;
@@ -121,7 +121,7 @@ public partial class XFloorPlan : Form
     private int pointidx;
     private int curvesnap;
     private int cornerglue = 0;
-    private int memint = -1;
+    private int lastnearest = -1;
     private int copymode = 0;
        
     // shape lists
@@ -252,16 +252,16 @@ public partial class XFloorPlan : Form
         loadPlanBox();
 
         statusbar = new StatusBar();
-        sbp1 = new StatusBarPanel();
-        sbp2 = new StatusBarPanel();
-        sbp3 = new StatusBarPanel();
+        sbp_hint = new StatusBarPanel();
+        sbp_position = new StatusBarPanel();
+        sbp_info = new StatusBarPanel();
 
-        sbp1.Width = 500;
-        sbp2.Width = 200;
-        sbp3.Width = 100;
-        statusbar.Panels.Add(sbp1);
-        statusbar.Panels.Add(sbp2);
-        statusbar.Panels.Add(sbp3);
+        sbp_hint.Width = 500;
+        sbp_position.Width = 200;
+        sbp_info.Width = 100;
+        statusbar.Panels.Add(sbp_hint);
+        statusbar.Panels.Add(sbp_position);
+        statusbar.Panels.Add(sbp_info);
         statusbar.ShowPanels = true;
         
         this.Controls.Add(statusbar);
@@ -324,7 +324,7 @@ public partial class XFloorPlan : Form
         {
             walls = new ArrayList();
             foreach (Wall w in s.walls)
-                walls.Add(w.clone2());
+                walls.Add(w.cloneKeepingIndex());
 		    // The cloned walls still need their glue links set. copyWalls points them at walls
 		    // inside the new list, matched by index.
 		    copyWalls(s.walls, walls);
@@ -415,7 +415,7 @@ public partial class XFloorPlan : Form
         {
             s.walls = new ArrayList();
             foreach (Wall w in walls)
-                s.walls.Add(w.clone2());
+                s.walls.Add(w.cloneKeepingIndex());
 		    copyWalls(walls, s.walls);
         }
         else
@@ -508,7 +508,7 @@ public partial class XFloorPlan : Form
         if (File.Exists(path) == false)
         {
             is_anglesnap = true;
-            is_wallength = true;
+            is_walllength = true;
             is_wallsnap = true;
         }
         else
@@ -521,7 +521,7 @@ public partial class XFloorPlan : Form
                 if (s.IndexOf("<anglesnap>") >= 0)
                     is_anglesnap = (s.IndexOf("true") >= 0) ? true : false;
                 else if (s.IndexOf("<walllength>") >= 0)
-                    is_wallength = (s.IndexOf("true") >= 0) ? true : false;
+                    is_walllength = (s.IndexOf("true") >= 0) ? true : false;
                 else if (s.IndexOf("<wallsnap>") >= 0)
                     is_wallsnap = (s.IndexOf("true") >= 0) ? true : false;
             }
@@ -530,7 +530,7 @@ public partial class XFloorPlan : Form
         // Keeps the loaded values so that saveSettings can tell whether anything changed.
         settings = new Settings();
         settings.anglesnap = is_anglesnap;
-        settings.walllength = is_wallength;
+        settings.walllength = is_walllength;
         settings.wallsnap = is_wallsnap;
     }
 
@@ -541,14 +541,14 @@ public partial class XFloorPlan : Form
         Settings s2 = new Settings();
         s2.anglesnap = is_anglesnap;
         s2.wallsnap = is_wallsnap;
-        s2.walllength = is_wallength;
+        s2.walllength = is_walllength;
 
         // The file is written only when an option differs from what was loaded at startup.
         if (!(s2.Equals(settings) == true))
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("<anglesnap>" + is_anglesnap + "\n");
-            sb.Append("<walllength>" + is_wallength + "\n");
+            sb.Append("<walllength>" + is_walllength + "\n");
             sb.Append("<wallsnap>" + is_wallsnap + "\n");
             // bool.ToString gives "True" and "False". Lowercasing turns them into the "true" that
             // loadSettings searches for.
@@ -574,7 +574,7 @@ public partial class XFloorPlan : Form
             // Status bar position in plan units. At zoom 2, mouse pixel (100, 50) shows as (50,
             // 25).
             planbox.MouseMove += new MouseEventHandler((object sender, MouseEventArgs e) => {
-                sbp2.Text = "( " + sizeToString(e.X / zoom) + ", " + sizeToString(e.Y / zoom) + " )";
+                sbp_position.Text = "( " + sizeToString(e.X / zoom) + ", " + sizeToString(e.Y / zoom) + " )";
             });
             planbox.MouseDown += new MouseEventHandler((object sender, MouseEventArgs e) =>
             {
@@ -596,7 +596,7 @@ public partial class XFloorPlan : Form
             });
 
             
-            redraw();
+            loadRedrawer();
             redrawer(this, null);
         }
         catch (Exception ex)
@@ -740,7 +740,7 @@ public partial class XFloorPlan : Form
     /// </summary>
     private void planKeyPress(Keys key)
     {
-        sbp3.Text = key+"";
+        sbp_info.Text = key+"";
         if (key == Keys.ShiftKey)
             shift_key = true;
         else if (key == Keys.ControlKey)

@@ -38,7 +38,7 @@ public class EditMenuTests
         Assert.Equal(w.length, copy.length, 6);
         Assert.Equal(w.angle, copy.angle, 6);
 
-        Ui.Call(f, "showMenu2", 400, 300);    // the picked-point paste menu, at zoom 2
+        Ui.Call(f, "showPasteMenu", 400, 300);    // the picked-point paste menu, at zoom 2
         Ui.MenuItem(Ui.LastMenu(), "Paste wall").PerformClick();
         Wall second = Ui.Get<Wall>(f, "wall");
         Assert.Equal(new[] { 200.0, 150 }, new[] { second.x0, second.y0 });

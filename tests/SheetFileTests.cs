@@ -173,7 +173,7 @@ public class SheetFileTests
 
     [Theory]
     [InlineData("loadFile")]
-    [InlineData("loadFile1")]             // the streaming loader
+    [InlineData("loadFileStreaming")]             // the streaming loader
     public void SaveThenOpenGivesBackSheetsWallsGlueWindowsAndShapes(string loader)
     {
         XFloorPlan f = Ui.NewForm();
@@ -232,7 +232,7 @@ public class SheetFileTests
 
     [Theory]
     [InlineData("loadFile")]
-    [InlineData("loadFile1")]
+    [InlineData("loadFileStreaming")]
     public void CurvedWallKeepsItsShapeAcrossASheetSwitchAndSaveAndOpen(string loader)
     {
         XFloorPlan f = Ui.NewForm();
@@ -256,7 +256,7 @@ public class SheetFileTests
 
     [Theory]
     [InlineData("loadFile")]
-    [InlineData("loadFile1")]
+    [InlineData("loadFileStreaming")]
     public void StairsWithNoRailsKeepThemAcrossSaveAndOpen(string loader)
     {
         XFloorPlan f = Ui.NewForm();

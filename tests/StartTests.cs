@@ -16,7 +16,7 @@ public class StartTests
         Assert.NotNull(Ui.Get<Image>(f, "img_right"));
         Assert.True(Ui.Get<bool>(f, "is_anglesnap"));
         Assert.True(Ui.Get<bool>(f, "is_wallsnap"));
-        Assert.True(Ui.Get<bool>(f, "is_wallength"));
+        Assert.True(Ui.Get<bool>(f, "is_walllength"));
         f.Close();
         Assert.False(File.Exists(SettingsFile));
     }
@@ -31,7 +31,7 @@ public class StartTests
         Ui.MainMenu(f, "Options", "Display wall length").PerformClick();
         Assert.False(Ui.Get<bool>(f, "is_anglesnap"));
         Assert.False(Ui.Get<bool>(f, "is_wallsnap"));
-        Assert.False(Ui.Get<bool>(f, "is_wallength"));
+        Assert.False(Ui.Get<bool>(f, "is_walllength"));
         Ui.MainMenu(f, "Options", "Snap to walls").PerformClick();
         f.Close();
 
@@ -39,7 +39,7 @@ public class StartTests
         File.Delete(SettingsFile);
         Assert.False(Ui.Get<bool>(g, "is_anglesnap"));
         Assert.True(Ui.Get<bool>(g, "is_wallsnap"));
-        Assert.False(Ui.Get<bool>(g, "is_wallength"));
+        Assert.False(Ui.Get<bool>(g, "is_walllength"));
         Assert.False(Ui.MainMenu(g, "Options", "Snap to angles").Checked);
         g.Close();
     }
@@ -58,7 +58,7 @@ public class StartTests
     {
         XFloorPlan f = Ui.NewForm();
         Ui.Move(f, 50, 25);
-        Assert.Equal("( 4'2\" , 2'1\"  )", Ui.Get<StatusBarPanel>(f, "sbp2").Text);
+        Assert.Equal("( 4'2\" , 2'1\"  )", Ui.Get<StatusBarPanel>(f, "sbp_position").Text);
         f.Close();
     }
 }
