@@ -248,7 +248,7 @@ class CurvedStair : Shape
 		this.rails = true;
 		this.stepwidth = 24;
 		this.angle0 = 0;
-		this.angle1 = Math.PI * 1;
+		this.angle1 = Math.PI;
 		this.shapetype = CurvedStair;
 	}
 

@@ -88,8 +88,8 @@ class Stair : Shape {
 		// Each side is cut into `steps` equal pieces along its own slanted length, so tread i
 		// joins matching points on both sides. For example, length 120 with steps 12 gives pieces
 		// of 10 when the ends are square. A steps value of 0 divides by zero.
-		double stepsize1 = length / Math.Cos(angle0) / (double)steps;
-		double stepsize2 = length / Math.Cos(angle1) / (double)steps;
+		double stepsize1 = length / Math.Cos(angle0) / steps;
+		double stepsize2 = length / Math.Cos(angle1) / steps;
 		// Only the inner treads are drawn, steps - 1 lines, because the outline already forms the
 		// two ends.
 		for(int i = 1; i < steps; i++) {

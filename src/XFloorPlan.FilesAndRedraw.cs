@@ -196,7 +196,7 @@ public partial class XFloorPlan : Form {
         else if (reader.Name.Equals("wall")) {
            wall1 = new Wall();
            wall1.angle   = double.Parse(reader.GetAttribute("angle"));
-           wall1.brick   = reader.GetAttribute("brick").Equals("true") ? true : false;
+           wall1.brick   = reader.GetAttribute("brick").Equals("true");
            wall1.curve   = double.Parse(reader.GetAttribute("curve"));
            wall1.curved  = reader.GetAttribute("curved").Equals("true");
            wall1.index   = int.Parse(reader.GetAttribute("index"));

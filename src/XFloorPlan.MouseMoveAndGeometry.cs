@@ -114,9 +114,9 @@ public partial class XFloorPlan : Form {
                     if(curpoint >= 0){
                         int x3 = (int)(p.X*zoom);
                         int y3 = (int)(p.Y*zoom);
-                        graphics.DrawEllipse(pen2,(int)(x3-6),(int)(y3-6),12,12);
-                        graphics.DrawLine(pen2,x3,(int)(y3-6),x3,(int)(y3+6));
-                        graphics.DrawLine(pen2,(int)(x3-6),y3,(int)(x3+6),y3);
+                        graphics.DrawEllipse(pen2,x3-6,y3-6,12,12);
+                        graphics.DrawLine(pen2,x3,y3-6,x3,y3+6);
+                        graphics.DrawLine(pen2,x3-6,y3,x3+6,y3);
                     }
                     planbox.Refresh();
                     pen2.Dispose();

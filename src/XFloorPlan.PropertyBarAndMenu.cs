@@ -685,10 +685,8 @@ public partial class XFloorPlan: Form {
         EventHandler shapepaste = (a, b) => pasteShape(copyshape);
         EventHandler wallpaste = (a, b) => pasteWall(copywall);
         EventHandler windowpaste = (a, b) => {
-            double x1 = (planbox.AutoScrollOffset.X + planpanel.Width / 4) / zoom;
-            double y1 = (planbox.AutoScrollOffset.Y + planpanel.Height / 4) / zoom;
             // A window can only be pasted onto the currently selected wall. clone(wall) attaches
-            // the copy to that wall, and x1/y1 are not used here.
+            // the copy to that wall.
             if (copywindow!=null && wall!=null) {
                 Window wi = copywindow.clone(wall);
                 wall.windows.Add(wi);

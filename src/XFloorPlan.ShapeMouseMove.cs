@@ -17,7 +17,7 @@ using System.Windows.Forms;
 
 			Pen pen = new Pen( Color.Blue);
 			pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
-			pen.Width = (float)2.0;
+			pen.Width = 2;
 
 			// Reset every move so the dashed snap guide is drawn only when the rotation branch
 			// snapped on this very move.
@@ -92,15 +92,15 @@ using System.Windows.Forms;
 			}
 			else if (pointd != null && cornerglue > 0) {
 				bool found = false;
-				int j, k;
+				int j;
 
 				// Corner glue, step 1: the first intersection within 10 screen pixels is stored in
 				// isect and both its wall directions are shown as long dashed guides.
 				if (intersects != null && cornerglue == 1) {
 					sbp_info.Text = "";
 					for (j = 0; j < intersects.Length; j++) {
-						Intersect i = (Intersect) intersects[j];
-						d = (double) Math.Sqrt((x1 - i.X) * (x1 - i.X) + (y1 - i.Y) * (y1 - i.Y));
+						Intersect i = intersects[j];
+						d = Math.Sqrt((x1 - i.X) * (x1 - i.X) + (y1 - i.Y) * (y1 - i.Y));
 						// The first match in array order wins, not the closest one.
 						if (d < 10 / zoom) {
 							isect = i;
@@ -109,7 +109,7 @@ using System.Windows.Forms;
 						}
 					}
 					if (found) {
-						pen.Width = (float) 1.0;
+						pen.Width = 1;
 						g.Clear( Color.White);
 						g.DrawImage( plan, new Point( 0, 0));
 						int x = (int) Math.Round(isect.X * zoom);
@@ -153,7 +153,7 @@ using System.Windows.Forms;
 					rectangle.Width = -1;
 					g.Clear( Color.White);
 					g.DrawImage( plan, new Point( 0, 0));
-					pen.Width = (float) 1.0;
+					pen.Width = 1;
 					int x = (int) Math.Round(isect.X * zoom);
 					int y = (int) Math.Round(isect.Y * zoom);
 					g.DrawLine( pen, x, y, (int) (x + 1000 * Math.Cos(isect.angle1)), (int) (y - 1000 * Math.Sin(isect.angle1)));
@@ -191,7 +191,7 @@ using System.Windows.Forms;
 							rectangle.angle = matchAngle;
 						}
 						if (rectangle.angle > 2 * Math.PI) rectangle.angle -= 2 * Math.PI;
-                        pen.Width = (float)2.0;
+                        pen.Width = 2;
                         // The far side is drawn 90 degrees to the left of the base direction, or
                         // to the right when reversed; the same rule builds every preview polygon
                         // below.
@@ -338,7 +338,7 @@ using System.Windows.Forms;
 						// A line through the cursor at 90 degrees to the wall finds the foot point
 						// on the wall's center line; the side of the cursor then picks the wall
 						// face.
-						_res = getIntersect( (double) x1, (double) y1,	
+						_res = getIntersect( x1, y1,	
 							x1 + 500 * Math.Cos(perpAngle),
 							y1 - 500 * Math.Sin(perpAngle), 
 							wall2.x0, wall2.y0, wall2.x1, wall2.y1);		// end of perpendicular
@@ -775,7 +775,7 @@ using System.Windows.Forms;
 						}
 					}
 					if (glue > 0) {
-						pen.Width = (float) 1.0;
+						pen.Width = 1;
 						g.Clear( Color.White);
 						g.DrawImage( plan, new Point( 0, 0));
 						if (glue == 1) {		// aligned with length
@@ -804,7 +804,7 @@ using System.Windows.Forms;
 						}
 						else if (glue > 4) {
 							Pen ring = new Pen(Color.Blue);
-							ring.Width = (float)2.0;
+							ring.Width = 2;
 							g.DrawEllipse(ring,
 								(int)Math.Round(p2.X * zoom) - 6, (int)Math.Round(p2.Y * zoom) - 6, 12, 12);
 							g.DrawEllipse( pen, (int) Math.Round(p2.X * zoom) - 4,

@@ -15,7 +15,7 @@ public partial class XFloorPlan : System.Windows.Forms.Form {
 
         CurvedStair cs = (CurvedStair)shape;
         cs.calcCenterPoint();
-        double mouse_radius = Math.Sqrt(((double)(x1 - cs.cx) * (double)(x1 - cs.cx)) + ((double)(y1 - cs.cy) * (double)(y1 - cs.cy)));
+        double mouse_radius = Math.Sqrt(((x1 - cs.cx) * (x1 - cs.cx)) + ((y1 - cs.cy) * (y1 - cs.cy)));
         // Angle of the cursor measured relative to the stair's own rotation, so the handle math
         // below works in the unrotated frame. A negative difference is turned into the same
         // direction within 0..2π.
@@ -35,12 +35,12 @@ public partial class XFloorPlan : System.Windows.Forms.Form {
 
         // Handle 9 changes the stair width, handle 10 the start angle and handle 11 the end angle.
         if (curpoint == 9) {
-            double tx = cs.cx + ((double)cs.length / 2) * Math.Cos(mouse_angle);
-            double ty = cs.cy - ((double)cs.width / 2) * Math.Sin(mouse_angle);
+            double tx = cs.cx + (cs.length / 2) * Math.Cos(mouse_angle);
+            double ty = cs.cy - (cs.width / 2) * Math.Sin(mouse_angle);
             double cx = Math.Sqrt((cs.cx - tx) * (cs.cx - tx) + (cs.cy - ty) * (cs.cy - ty));
             radius = cx - mouse_radius;
-            double max_radius = (double)cs.length / 2;
-            if (cs.width < cs.length) max_radius = (double)cs.width / 2;
+            double max_radius = cs.length / 2;
+            if (cs.width < cs.length) max_radius = cs.width / 2;
             // The width stays between 12 and half the shorter axis, so the inner ellipse axes (a -
             // radius, b - radius) never go negative.
             if (radius < 12) radius = 12;
@@ -65,8 +65,8 @@ public partial class XFloorPlan : System.Windows.Forms.Form {
 
         ArrayList list = new ArrayList();
 
-        double a = (double)cs.length / 2;
-        double b = (double)cs.width / 2;
+        double a = cs.length / 2;
+        double b = cs.width / 2;
         double new_mx = -1, new_my = -1, new_mr = -1, new_a = -1;
 
         // Outer arc in 10° steps. Each point on the ellipse is turned by the stair rotation while

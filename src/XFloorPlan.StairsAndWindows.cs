@@ -11,16 +11,10 @@ public partial class XFloorPlan : System.Windows.Forms.Form {
      * This function adds the event handler that will redraw our UI.
      */
     private void loadRedrawer() {
-	// Used for house object.
-	Brush b_black = new SolidBrush(Color.Black);
 	b_green = new SolidBrush(Color.LightGreen);
 	b_gray = new SolidBrush(Color.FromArgb(128, 128, 128));
-	Brush b_darkgray = new SolidBrush(Color.FromArgb(80, 80, 80));
 	b_red = new SolidBrush(Color.Red);
 	b_blue = new SolidBrush(Color.Blue);
-	Brush b_yellow = new SolidBrush(Color.Yellow);
-	Brush b_white = new SolidBrush(Color.White);
-	Pen p_black = new Pen(Color.Black);	    
 	font8 = new Font(new FontFamily("Arial"), 8, FontStyle.Bold);
 
 	redrawer = redraw;

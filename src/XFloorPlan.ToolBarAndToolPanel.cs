@@ -125,15 +125,9 @@ private void loadToolBar()
           return;
         }
         temp[sheets.Length] = new Sheet(name.Text);
-        temp[sheets.Length].name = name.Text;
         // Runs before sheets is replaced, so the new sheet gets its elements from the current plan
         // state rather than starting empty.
         uploadSheet(temp[sheets.Length]);
-        sheets = temp;
-        // This second copy is the same length as the first, so it yields an equal array rather
-        // than a resize.
-        temp = new Sheet[sheets.Length];
-        for (int i=0; i<sheets.Length; i++) temp[i] = sheets[i];
         sheets = temp;
         // The new sheet becomes current and is downloaded so the plan shows it; the combo box item
         // is added after, so SelectedItem can find it by name.
@@ -402,7 +396,7 @@ private void loadToolPanel()
   tp_items.SelectedIndexChanged += delegate(object a, EventArgs b)
   { string group = ""+tp_groups.SelectedItem;
     string item = ""+tp_items.SelectedItem;
-    int i; EventHandler eh;
+    int i;
     clearProperties();
     if (group.Equals("Walls"))
     { pbt_width.Text = "2\"";
@@ -487,7 +481,7 @@ private void loadToolPanel()
         }
         items = new ToolStripMenuItem[15];
         pbt_endx.Text = "8\"";
-        pbt_angle.Text = 270+"";
+        pbt_angle.Text = "270";
         pbt_width.Text = "3'";
         for (i=0; i<15; i++)
         { items[i] = new ToolStripMenuItem((i+1)+" steps");

@@ -519,11 +519,11 @@ public partial class XFloorPlan : Form
                 // Matching is by substring. A line counts as true if "true" appears anywhere on
                 // it, and tags that are not recognised are ignored.
                 if (s.IndexOf("<anglesnap>") >= 0)
-                    is_anglesnap = (s.IndexOf("true") >= 0) ? true : false;
+                    is_anglesnap = s.IndexOf("true") >= 0;
                 else if (s.IndexOf("<walllength>") >= 0)
-                    is_walllength = (s.IndexOf("true") >= 0) ? true : false;
+                    is_walllength = s.IndexOf("true") >= 0;
                 else if (s.IndexOf("<wallsnap>") >= 0)
-                    is_wallsnap = (s.IndexOf("true") >= 0) ? true : false;
+                    is_wallsnap = s.IndexOf("true") >= 0;
             }
         }
         
@@ -544,7 +544,7 @@ public partial class XFloorPlan : Form
         s2.walllength = is_walllength;
 
         // The file is written only when an option differs from what was loaded at startup.
-        if (!(s2.Equals(settings) == true))
+        if (!s2.Equals(settings))
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("<anglesnap>" + is_anglesnap + "\n");
