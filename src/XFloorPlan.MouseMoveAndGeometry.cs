@@ -700,13 +700,13 @@ public partial class XFloorPlan : Form {
             popupstrip = new ContextMenuStrip();
             ToolStripMenuItem paste_shape = new ToolStripMenuItem("Paste Shape");
             ToolStripMenuItem paste_wall = new ToolStripMenuItem("Paste Wall");
-            ToolStripMenuItem copy_properties = new ToolStripMenuItem("Properties");
+            ToolStripMenuItem properties = new ToolStripMenuItem("Properties");
             ToolStripMenuItem add = new ToolStripMenuItem("Add");
             popupstrip.Items.Add(paste_wall);
             popupstrip.Items.Add(paste_shape);
             popupstrip.Items.Add(add);
-            popupstrip.Items.Add(copy_properties);
-            string[] ss = {"Sheetrock Wall","Brick Wall","Single Door","Double Door","Sliding Glass Door",
+            popupstrip.Items.Add(properties);
+            string[] labels = {"Sheetrock Wall","Brick Wall","Single Door","Double Door","Sliding Glass Door",
                 "Pocket Door","Single Fold Door","Bi-fold Door","Opening","Single Pane Window","Double Pane Window",
                 "Triple Pane Window","Straight Stair","Folding Stair","Spiral Stair","Stair Landing",
                 "Kitchen Sink","Bathroom Sink","Toilet","Rectangular Shower","Corner Shower",
@@ -719,11 +719,11 @@ public partial class XFloorPlan : Form {
                 "Angle Sofa","Chair","Stool","Bookcase","Piano",
                 "Grand Piano","Railing","Compact Car","Mid-Size Car","Full-Size Car",
                 "Elevator"};
-            ToolStripMenuItem[] items = new ToolStripMenuItem[ss.Length];
+            ToolStripMenuItem[] items = new ToolStripMenuItem[labels.Length];
             // The labels are sorted alphabetically before the Add submenu is built from them.
-            Array.Sort(ss);
+            Array.Sort(labels);
             for(int I=0;I<items.Length;I++){
-                items[I] = new ToolStripMenuItem(ss[I]);
+                items[I] = new ToolStripMenuItem(labels[I]);
                 add.DropDownItems.Add(items[I]);
             }
             popupstrip.Opened += delegate{

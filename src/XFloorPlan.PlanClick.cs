@@ -13,8 +13,8 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 	{
 		// Divide by zoom so all hit tests and stored geometry use plan units; at zoom 2 a click at
 		// pixel 300 becomes plan x 150.
-		double x=System.Convert.ToDouble(x2)/zoom;
-		double y=System.Convert.ToDouble(y2)/zoom;
+		double x=x2/zoom;
+		double y=y2/zoom;
 		Point pt=new Point((int)x,(int)y);
 		// Keep the wall found under the mouse before this click; later branches only glue or snap
 		// when the click lands on that same wall, not one found during this call.
@@ -46,14 +46,14 @@ public partial class XFloorPlan : System.Windows.Forms.Form
 						shape2=ss;loadIntersects();break;
 					}
 				}
-				bool is_shape=false;
+				bool found_wall=false;
 				foreach (Wall ww in walls) {
 					if (wall2!=ww && !ww.curved && contains(pt,pointsFromDouble(ww.bounds))) {
-						wall2=ww;is_shape=true;break;
+						wall2=ww;found_wall=true;break;
 					}
 				}
 				// normal rectangle size move
-				if ((shape2==null && wall2==null) || (wall2!=null && !is_shape)) {
+				if ((shape2==null && wall2==null) || (wall2!=null && !found_wall)) {
 					shape.x0=rectangle.X;shape.y0=rectangle.Y;
 					shape.angle=rectangle.angle;
 					shape.width=rectangle.Width;shape.length=rectangle.Length;

@@ -130,7 +130,7 @@ public partial class XFloorPlan : Form
 		ToolStripMenuItem cut = new ToolStripMenuItem("Cut");
 		ToolStripMenuItem delete = new ToolStripMenuItem("Delete");
 		ToolStripMenuItem paste = new ToolStripMenuItem("Paste");
-		ToolStripMenuItem glue = new ToolStripMenuItem("Unglue");
+		ToolStripMenuItem unglue = new ToolStripMenuItem("Unglue");
 		ToolStripMenuItem removewindows = new ToolStripMenuItem("Remove Windows");
 		ToolStripMenuItem removedoors = new ToolStripMenuItem("Remove Doors");
 		ToolStripMenuItem add = new ToolStripMenuItem("Add Windows and Doors");
@@ -144,7 +144,7 @@ public partial class XFloorPlan : Form
 		menu.Items.Add(copy);
 		menu.Items.Add(paste);
 		menu.Items.Add(delete);
-		menu.Items.Add(glue);
+		menu.Items.Add(unglue);
 		menu.Items.Add(removewindows);	
 		menu.Items.Add(removedoors);
 		menu.Items.Add(add);
@@ -237,7 +237,7 @@ public partial class XFloorPlan : Form
 			redrawer.Invoke(this, null);
 		};
 		
-		glue.Click += delegate(object a, EventArgs b)
+		unglue.Click += delegate(object a, EventArgs b)
 		{
 			if(wall != null)
 			{
@@ -541,8 +541,8 @@ public partial class XFloorPlan : Form
 				}
 				
 				// For a wall-and-shape pair, the wall is always passed first.
-				if(wall2 != null) getPoints(wall2, shape2);
-				else if(shape3 != null) getPoints(shape2, shape3);
+				if(wall2 != null) loadIntersects(wall2, shape2);
+				else if(shape3 != null) loadIntersects(shape2, shape3);
 			}
 			else if(wall2 != null)
 			{
@@ -569,13 +569,13 @@ public partial class XFloorPlan : Form
 					}
 				}
 				
-				if(wall3 != null) getPoints(wall2, wall3);
-				else if(shape2 != null) getPoints(wall2, shape2);
+				if(wall3 != null) loadIntersects(wall2, wall3);
+				else if(shape2 != null) loadIntersects(wall2, shape2);
 			}
 		}
 	}
 	
-	private void getPoints(Wall w, Shape s)
+	private void loadIntersects(Wall w, Shape s)
 	{
 		ArrayList pts = new ArrayList();
 		
@@ -618,7 +618,7 @@ public partial class XFloorPlan : Form
 		redrawer.Invoke(this, null);
 	}
 	
-	private void getPoints(Wall w1, Wall w2)
+	private void loadIntersects(Wall w1, Wall w2)
 	{
 		ArrayList pts = new ArrayList();
 		PointD p;
@@ -646,7 +646,7 @@ public partial class XFloorPlan : Form
 		redrawer.Invoke(this, null);
 	}
 	
-	private void getPoints(Shape s1, Shape s2)
+	private void loadIntersects(Shape s1, Shape s2)
 	{
 		ArrayList pts = new ArrayList();
 						
